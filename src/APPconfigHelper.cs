@@ -1,0 +1,22 @@
+namespace LorviNo
+{
+    using System.Configuration;
+
+    public class APPconfigHelper
+    {
+        public static void WriteConfig(string obj, string obj2)
+        {
+            Configuration configuration = ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None);
+            // The key must already exist in appSettings, otherwise this throws.
+            configuration.AppSettings.Settings[obj].Value = obj2;
+            configuration.Save(ConfigurationSaveMode.Modified);
+            // Drops the cached section so ReadConfig returns the newly saved value.
+            ConfigurationManager.RefreshSection("appSettings");
+        }
+
+        public static object ReadConfig(string obj)
+        {
+            return ConfigurationManager.AppSettings[obj];
+        }
+    }
+}
