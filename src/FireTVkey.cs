@@ -43,7 +43,7 @@ namespace LorviNo
                 {
                     // The file name is the MD5 of the key text, so a repeated key maps to the same
                     // file.
-                    string filepath = AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\HDCP\\" + SXLibrary.GetMD5.GetStrMd5(hdcp);
+                    string filepath = AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\HDCP\\" + GetMD5.GetStrMd5(hdcp);
                     CommonMethod.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\HDCP");
                     if (!CommonMethod.GetCreateHexkey(filepath, hdcp, out error))
                     {
@@ -53,7 +53,7 @@ namespace LorviNo
 
                 if (hdcp22.Trim().Length > 0)
                 {
-                    string filepath = AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\HDCP22\\" + SXLibrary.GetMD5.GetStrMd5(hdcp22);
+                    string filepath = AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\HDCP22\\" + GetMD5.GetStrMd5(hdcp22);
                     CommonMethod.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\HDCP22");
                     if (!CommonMethod.GetCreateHexkey(filepath, hdcp22, out error))
                     {
@@ -63,7 +63,7 @@ namespace LorviNo
 
                 if (Widevine.Trim().Length > 0)
                 {
-                    string filepath = AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\Widevine\\" + SXLibrary.GetMD5.GetStrMd5(Widevine);
+                    string filepath = AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\Widevine\\" + GetMD5.GetStrMd5(Widevine);
                     CommonMethod.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\Widevine");
                     if (!CommonMethod.GetCreateHexkey(filepath, Widevine, out error))
                     {

@@ -204,7 +204,7 @@ namespace LorviNo
                         switch (whiteType)
                         {
                             case "0":
-                                if (!CommonMethod.GetWhiteBalanceInfo(GetWhiteBlanceUrl, this.orderNow, CommonMethod.GetMacAddress(), this.errorDBNow, out this.WhiteBalanceListNow))
+                                if (!CommonMethod.GetWhiteBalanceInfo(Form1.GetWhiteBlanceUrl, this.orderNow, CommonMethod.GetMacAddress(), this.errorDBNow, out this.WhiteBalanceListNow))
                                 {
                                     MessageBox.Show(LResource.GetWBInfoFail);
                                     if (FunctionSettingNow.WriteWB)
@@ -298,7 +298,7 @@ namespace LorviNo
                                 }
                                 break;
                             case "1":
-                                if (!CommonMethod.GetWhiteBalanceInfo(GetWhiteBlanceUrl, orderNow, CommonMethod.GetMacAddress(), errorDBNow, out WhiteBalanceListNow))
+                                if (!CommonMethod.GetWhiteBalanceInfo(Form1.GetWhiteBlanceUrl, orderNow, CommonMethod.GetMacAddress(), errorDBNow, out WhiteBalanceListNow))
                                 {
                                     if (FunctionSettingNow.WriteWB)
                                     {
@@ -393,7 +393,7 @@ namespace LorviNo
                                 }
                                 break;
                             case "2":
-                                if (!CommonMethod.GetWhiteBalanceInfo(GetWhiteBlanceUrl, orderNow, CommonMethod.GetMacAddress(), errorDBNow, out WhiteBalanceListNow))
+                                if (!CommonMethod.GetWhiteBalanceInfo(Form1.GetWhiteBlanceUrl, orderNow, CommonMethod.GetMacAddress(), errorDBNow, out WhiteBalanceListNow))
                                 {
                                     System.Windows.Forms.MessageBox.Show(LResource.GetWBInfoFail);
                                     if (FunctionSettingNow.WriteWB)

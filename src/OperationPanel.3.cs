@@ -465,7 +465,7 @@ namespace LorviNo
         /// status 0 colours the text green, 1 colours the background red, and 2 colours the text
         /// red. Any other value changes only the text.
         /// </summary>
-        public void SetKeyCountStatus(Label label, String str, int status)
+        public void SetKeyCountStatus(Label label, String str, int status = -1)
         {
             if (label.InvokeRequired)
             {

@@ -7,11 +7,6 @@ using System.Net;
 using System.Data.SQLite;
 using SufeiUtil;
 using SXLibrary;
-using SXLibrary.Tool;
-using SXLibrary.DataBase;
-using SXLibrary.Tool.SearchCombox;
-using SXLibrary.ReportV1;
-using SXLibrary.ReportV2;
 
 namespace LorviNo
 {

@@ -46,7 +46,7 @@ namespace LorviNo
         #endregion
 
         #region 魏魏魏魏魏
-        public static void AddOneLine(string dbPath, object[] param)
+        public static void AddOneLine(string dbPath, params object[] param)
         {
             SQLiteConnection conn = new SQLiteConnection("data source=" + dbPath);
             if (conn.State != ConnectionState.Open)
@@ -65,7 +65,7 @@ namespace LorviNo
             conn.Dispose();
         }
 
-        public static void AddRokuOneLine(string dbPath, object[] param)
+        public static void AddRokuOneLine(string dbPath, params object[] param)
         {
             SQLiteConnection conn = new SQLiteConnection("data source=" + dbPath);
             if (conn.State != ConnectionState.Open)
@@ -83,7 +83,7 @@ namespace LorviNo
             conn.Dispose();
         }
 
-        public static void AddwbOneLine(string dbPath, object[] param)
+        public static void AddwbOneLine(string dbPath, params object[] param)
         {
             SQLiteConnection conn = new SQLiteConnection("data source=" + dbPath);
             if (conn.State != ConnectionState.Open)

@@ -1,7 +1,7 @@
 using System;
 using System.IO.Ports;
 using System.Threading;
-using TeldeNex;
+using SXLibrary;
 using CrcTest;
 using System.Collections;
 using System.Linq;

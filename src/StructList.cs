@@ -1,3 +1,5 @@
+using System.Configuration;
+
 namespace LorviNo
 {
     /// <summary>
@@ -7,9 +9,10 @@ namespace LorviNo
     {
         #region 魏魏白魏魏魏魏魏魏魏
         /// <summary>
-        /// The server endpoint used for the connection check.
+        /// The server endpoint used for the connection check, from the ServerAddress setting in
+        /// App.config. The other server addresses are built on it.
         /// </summary>
-        public static string CheckServerConnectionUrl = "https://service.example/dratavik-server";
+        public static string CheckServerConnectionUrl = ConfigurationManager.AppSettings["ServerAddress"];
         #endregion
     }
 }
