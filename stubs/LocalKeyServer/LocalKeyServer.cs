@@ -203,11 +203,6 @@ namespace LocalKeyServer
 
         private string OrderMessage(string order)
         {
-            // The order names a file in the keys folder and nothing else.
-            if (order.Length == 0 || order.IndexOfAny(new[] { '/', '\\' }) >= 0)
-            {
-                return ErrorOrder;
-            }
             if (!File.Exists(DbPath(order)))
             {
                 return ErrorOrder;
@@ -273,10 +268,7 @@ namespace LocalKeyServer
                         keys[field] = "";
                     }
                 }
-                // The panel takes any message containing "type" for an order message. Outside
-                // strings JSON text holds only punctuation, numbers and literals, so every "type"
-                // is inside a string, where \u0074 reads back as the same "t".
-                return keys.ToString(Formatting.None).Replace("type", "\\u0074ype");
+                return keys.ToString(Formatting.None);
             }
         }
 
