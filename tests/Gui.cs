@@ -16,6 +16,7 @@ namespace LorviNo.Tests
     {
         private static Form host;
         private static readonly List<KeyValuePair<string, DialogResult>> answers = new List<KeyValuePair<string, DialogResult>>();
+        private static string fileToChoose;
         private static readonly HashSet<Form> seen = new HashSet<Form>();
         public static readonly List<string> Messages = new List<string>();
 
@@ -46,13 +47,22 @@ namespace LorviNo.Tests
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
             {
+                if (form.GetType().Name == "DialogForm" && form.Visible && fileToChoose != null)
+                {
+                    // A file dialog: type the file chosen and press Open.
+                    FileDialog dialog = (FileDialog)Private(form, "owner");
+                    ((ComboBox)Private(dialog, "fileNameComboBox")).Text = fileToChoose;
+                    fileToChoose = null;
+                    ((Button)Private(dialog, "openSaveButton")).PerformClick();
+                    continue;
+                }
                 if (form.GetType().Name != "MessageBoxForm" || seen.Contains(form))
                 {
                     continue;
                 }
                 seen.Add(form);
-                string text = (string)form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
-                MessageBoxButtons buttons = (MessageBoxButtons)form.GetType().GetField("msgbox_buttons", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(form);
+                string text = (string)Private(form, "msgbox_text");
+                MessageBoxButtons buttons = (MessageBoxButtons)Private(form, "msgbox_buttons");
                 DialogResult answer = buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel ? DialogResult.Yes : DialogResult.OK;
                 lock (Messages)
                 {
@@ -65,6 +75,27 @@ namespace LorviNo.Tests
                 }
                 form.BeginInvoke(new Action(() => { form.DialogResult = answer; }));
             }
+        }
+
+        private static object Private(object owner, string field)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(field, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (info != null)
+                {
+                    return info.GetValue(owner);
+                }
+            }
+            return null;
+        }
+
+        /// <summary>
+        /// The next file dialog gets this file.
+        /// </summary>
+        public static void ChooseFile(string path)
+        {
+            fileToChoose = path;
         }
 
         /// <summary>
