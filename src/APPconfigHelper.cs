@@ -16,7 +16,8 @@ namespace LorviNo
 
         public static object ReadConfig(string obj)
         {
-            return ConfigurationManager.AppSettings[obj];
+            // Read from the file: Mono's RefreshSection keeps the values loaded at start.
+            return ConfigurationManager.OpenExeConfiguration(ConfigurationUserLevel.None).AppSettings.Settings[obj]?.Value;
         }
     }
 }

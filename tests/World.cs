@@ -55,6 +55,7 @@ namespace LorviNo.Tests
         {
             CloseAll();
             Gui.Reset();
+            Server.RefuseReports = false;
             JObject config = JObject.Parse(File.ReadAllText(Path.Combine(Base, "..", "..", "..", "..", "src", "Config.json")));
             configure?.Invoke(config);
             File.WriteAllText(Path.Combine(Base, "Config.json"), config.ToString());
