@@ -997,7 +997,7 @@ namespace LorviNo
             error = "";
             // Discards stale input so that only the reply to this command is parsed. A leftover
             // acknowledgement would otherwise be taken for this one.
-            Comport.ReadExisting();
+            Comport.DiscardInBuffer();
 
             ArrayList templist = new ArrayList();
             templist.Add(CMDHead);
