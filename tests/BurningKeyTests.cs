@@ -59,9 +59,10 @@ namespace LorviNo.Tests
             Assert.Contains("HDCP22", error);
             Assert.False(Directory.Exists(Path.Combine(Base, "burningkey", "EEPROM2")));
 
-            Assert.False(Countkey.CreateEEPROMKey("{\"did\":\"X\"}", "EEPROM3", out keyinfo, out error));
             string log = Path.Combine(Base, "Log", "Error_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
-            Assert.Contains("EEPROM KEY", File.ReadAllText(log));
+            long logged = File.Exists(log) ? new FileInfo(log).Length : 0;
+            Assert.False(Countkey.CreateEEPROMKey("{\"did\":\"X\"}", "EEPROM3", out keyinfo, out error));
+            Assert.Contains("EEPROM KEY", File.ReadAllText(log).Substring((int)logged));
         }
 
         [Fact]
@@ -97,8 +98,12 @@ namespace LorviNo.Tests
         {
             string keys = "{\"mac\":\"AA-BB-CC-DD-EE-FF\",\"hdcp\":\"0102\",\"hdcp22\":\"030405\",\"widevine\":\"06\"}";
             string error;
-            Assert.True(FireTVkey.CreateFireTVKeys(keys, "FIRETV1", out error));
             string folder = Path.Combine(Base, "burningkey", "FIRETV1");
+            if (Directory.Exists(folder))
+            {
+                Directory.Delete(folder, true);
+            }
+            Assert.True(FireTVkey.CreateFireTVKeys(keys, "FIRETV1", out error));
             Assert.Equal("AABBCCDDEEFF", File.ReadAllText(Path.Combine(folder, "MAC", "MAC.txt")));
             Assert.Equal(new byte[] { 0x01, 0x02 }, File.ReadAllBytes(Path.Combine(folder, "HDCP", GetMD5.GetStrMd5("0102"))));
             Assert.Equal(new byte[] { 0x03, 0x04, 0x05 }, File.ReadAllBytes(Path.Combine(folder, "HDCP22", GetMD5.GetStrMd5("030405"))));
