@@ -62,7 +62,7 @@ namespace LorviNo.Tests
             string log = Path.Combine(Base, "Log", "Error_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
             long logged = File.Exists(log) ? new FileInfo(log).Length : 0;
             Assert.False(Countkey.CreateEEPROMKey("{\"did\":\"X\"}", "EEPROM3", out keyinfo, out error));
-            Assert.Contains("EEPROM KEY", File.ReadAllText(log).Substring((int)logged));
+            Assert.Contains("EEPROM KEY", Encoding.UTF8.GetString(File.ReadAllBytes(log).Skip((int)logged).ToArray()));
         }
 
         [Fact]
