@@ -211,7 +211,8 @@ namespace LorviNo
                 {
                     timer1.Stop();
                 }
-                while (WritekeyThread.ThreadState != ThreadState.Aborted)
+                // Mono never reports an aborted thread as Aborted, so this waits for it to end.
+                while (WritekeyThread.IsAlive)
                 {
                     Thread.Sleep(100);
                 }
