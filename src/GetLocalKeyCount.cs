@@ -469,10 +469,10 @@ namespace LorviNo
                                 }
                                 else
                                 {
-                                    // On a size mismatch the stream and reader are still returned
-                                    // open in the out parameters, so the caller has to dispose
-                                    // them or the file stays locked.
+                                    // On a size mismatch the file is released at once, since the
+                                    // caller keeps only the keys it got.
                                     error = "File size error.\r\nFilename:" + thefile.Name + "\r\nFilesize:" + fskey.Length.ToString(); ;
+                                    brkey.Dispose();
                                     return false;
                                 }
                             }
@@ -579,6 +579,7 @@ namespace LorviNo
                                 else
                                 {
                                     error = "File size error.\r\nFilename: " + thefile.Name + "\r\nFilesize: " + fskey.Length.ToString();
+                                    brkey.Dispose();
 
                                     return false;
                                 }
