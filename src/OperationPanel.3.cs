@@ -107,11 +107,6 @@ namespace LorviNo
                             {
                                 Log.WriteGetKeyLog("\r\nLocal DB MGK=" + keyInfo.MGK);
                             }
-                            this.WriteAttestation.Checked = (keyInfo.Attestation.Length > 0 && this.m_writeattestation.Text != LResource.Skip);
-                            if (this.WriteAttestation.Checked)
-                            {
-                                Log.WriteGetKeyLog("\r\nLocal DB Attestation=" + keyInfo.Attestation);
-                            }
                             // The timer is started before the worker thread. Writekey runs off the
                             // UI thread, so its screen updates must go through the helpers below.
                             this.timer1.Start();

@@ -300,8 +300,8 @@ namespace LorviNo
                     recStr.Contains("mac") &&
                     recStr.Contains("widi"))
                 {
-                    // Every field read here must be present, mgk and attestation included, although
-                    // they are not in the check above. A missing field throws and closes the form.
+                    // Every field read here must be present, mgk included, although mgk is not in
+                    // the check above. A missing field throws and closes the form.
                     keyInfo = new KeyInfo();
                     JObject jb = JObject.Parse(recStr);
                     keyInfo.DID = jb["did"].Value<string>();
@@ -313,7 +313,6 @@ namespace LorviNo
                     keyInfo.ESN = jb["esn"].Value<string>();
                     keyInfo.CI_plus = jb["cikey"].Value<string>();
                     keyInfo.MGK = jb["mgk"].Value<string>();
-                    keyInfo.Attestation = jb["attestation"].Value<string>();
                 }
                 else if (recStr == "Error order!")
                 {

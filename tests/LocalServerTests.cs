@@ -142,7 +142,7 @@ namespace LorviNo.Tests
                 TVBoard.Board board = port.Board;
                 Assert.Equal(Encoding.ASCII.GetBytes((string)KeyRecord["did"]), board.Stored("DID"));
                 Assert.Equal(SerialInit.HexToByte(((string)KeyRecord["mac"]).Replace("-", "")), board.Stored("MAC"));
-                foreach (var key in new[] { Tuple.Create("hdcp", "HDCP"), Tuple.Create("hdcp22", "HDCP22"), Tuple.Create("widevine", "Widevine"), Tuple.Create("esn", "ESN"), Tuple.Create("cikey", "CI"), Tuple.Create("attestation", "Attestation") })
+                foreach (var key in new[] { Tuple.Create("hdcp", "HDCP"), Tuple.Create("hdcp22", "HDCP22"), Tuple.Create("widevine", "Widevine"), Tuple.Create("esn", "ESN"), Tuple.Create("cikey", "CI") })
                 {
                     Assert.Equal(SerialInit.HexToByte((string)KeyRecord[key.Item1]), board.Stored(key.Item2));
                 }
