@@ -224,10 +224,11 @@ namespace LorviNo
                         }
 
                         // A cached database is used only when its whole download status is
-                        // complete. Otherwise nothing happens and no message is shown.
-                        if (SQLiteHelper.WholeCheckDownloadStatus(LocalDB, OrderText.Text.Trim()))
+                        // complete. Otherwise nothing happens and no message is shown; a database
+                        // that cannot be read says so.
+                        try
                         {
-                            try
+                            if (SQLiteHelper.WholeCheckDownloadStatus(LocalDB, OrderText.Text.Trim()))
                             {
                                 if (SQLiteHelper.GetDBMidInfo(LocalDB, OrderText.Text.Trim(), out midAddress1))
                                 {
@@ -317,10 +318,10 @@ namespace LorviNo
                                 }
 
                             }
-                            catch (Exception)
-                            {
-
-                            }
+                        }
+                        catch (Exception)
+                        {
+                            MessageBox.Show("Read LocalDB error,please delete old db file and download a new one");
                         }
                     }
                     else
