@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
@@ -33,14 +32,6 @@ namespace LorviNo.Tests
     {
         public static readonly string Base = AppDomain.CurrentDomain.BaseDirectory;
         private static FactoryServer.Server server;
-
-        static World()
-        {
-            // CloseAll aborts the main window's background uploader, at times in the middle of a
-            // request; Mono never gives that connection back, and with the default two
-            // connections per server every later request would time out.
-            ServicePointManager.DefaultConnectionLimit = 1000;
-        }
 
         public static FactoryServer.Server Server
         {
