@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -81,13 +80,7 @@ namespace LorviNo.Tests
 
         private static string CopyDate(string sn)
         {
-            using (SQLiteConnection db = new SQLiteConnection("data source=" + Path.Combine(KeysDir, Order + ".db")))
-            {
-                db.Open();
-                SQLiteCommand cmd = new SQLiteCommand("select ifnull(copy_date,'') from keys where sn=@sn", db);
-                cmd.Parameters.AddWithValue("@sn", sn);
-                return (string)cmd.ExecuteScalar();
-            }
+            return (string)World.Sql(Order, "select ifnull(copy_date,'') from keys where sn=@p0", sn);
         }
 
         private static bool Ticked(OperationPanel panel, string box)
@@ -159,11 +152,7 @@ namespace LorviNo.Tests
         {
             WithServer(122, false, new[] { "LS-5" }, (server, port, main) =>
             {
-                using (SQLiteConnection db = new SQLiteConnection("data source=" + Path.Combine(KeysDir, Order + ".db")))
-                {
-                    db.Open();
-                    new SQLiteCommand("update keys set copy_date='2024-07-01 08:00:00'", db).ExecuteNonQuery();
-                }
+                World.Sql(Order, "update keys set copy_date='2024-07-01 08:00:00'");
                 OperationPanel panel = Open(main, port);
                 Assert.DoesNotContain("Roku", Panel.Text(panel, "ProductMsg_Text"));
 

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -75,23 +74,6 @@ namespace LorviNo.Tests
             }
         }
 
-        /// <summary>
-        /// Runs sql on the order's key database, with values as @p0, @p1, ...
-        /// </summary>
-        private static object Sql(string order, string sql, params object[] values)
-        {
-            using (SQLiteConnection db = new SQLiteConnection("data source=" + Path.Combine(World.Base, "Keys", order + ".db")))
-            {
-                db.Open();
-                SQLiteCommand command = new SQLiteCommand(sql, db);
-                for (int i = 0; i < values.Length; i++)
-                {
-                    command.Parameters.AddWithValue("@p" + i, values[i]);
-                }
-                return command.ExecuteScalar();
-            }
-        }
-
         private static string KeyRow(string did, string mac = "")
         {
             string keys, md5;
@@ -126,8 +108,8 @@ namespace LorviNo.Tests
                 OperationPanel panel = Panel.Submit(Gui.OpenForms<Form1>().Single(), port.Name, Order);
                 Assert.True(Gui.Shown(LResource.LocalKeyMode));
                 Assert.Equal("58", Panel.Text(panel, "ProjectIDText"));
-                Assert.Equal("keys,mid,report", Sql(Order, "select group_concat(name) from (select name from sqlite_master where type='table' order by name)"));
-                Assert.Equal(0L, Sql(Order, "select count(*) from keys"));
+                Assert.Equal("keys,mid,report", World.Sql(Order, "select group_concat(name) from (select name from sqlite_master where type='table' order by name)"));
+                Assert.Equal(0L, World.Sql(Order, "select count(*) from keys"));
             }
         }
 
@@ -146,7 +128,7 @@ namespace LorviNo.Tests
                 Assert.Null(Panel.Submit(main, port.Name, Order));
                 Assert.True(Gui.Shown(LResource.NofoundLocalDB));
 
-                Sql(Order, "create table keys(sn varchar,keys varchar,copy_date DATETIME,report_date DATETIME);"
+                World.Sql(Order, "create table keys(sn varchar,keys varchar,copy_date DATETIME,report_date DATETIME);"
                     + "create table mid(bid varchar,number varchar,pid varchar,ctype varchar,version varchar,host varchar,purl varchar,psize varchar,pmd5 varchar,status varchar,start_date DATETIME,finish_date DATETIME,desc varchar);"
                     + "create table rokuCustomer(ordernum varchar,region varchar,brand varchar,oemmodel varchar,supporturl varchar,supportphone varchar,productiondate varchar,remotetype varchar);"
                     + "create table whitebalance(ordernum varchar,hdmirgain varchar,hdmiggain varchar,hdmibgain varchar,nrgain varchar,nggain varchar,nbgain varchar,lrgain varchar,lggain varchar,lbgain varchar);"
@@ -157,7 +139,7 @@ namespace LorviNo.Tests
                 Assert.Null(Panel.Submit(main, port.Name, Order));
                 Assert.True(Gui.Shown(LResource.LocalDBIncomplete));
 
-                Sql(Order, "update mid set status='1'");
+                World.Sql(Order, "update mid set status='1'");
                 OperationPanel panel = Panel.Submit(main, port.Name, Order);
                 Assert.Equal(3, Gui.Messages.Count(m => m == LResource.LocalKeyMode));
                 Assert.Equal("LV40OFF", Panel.Text(panel, "ClientTypeText"));
@@ -216,7 +198,7 @@ namespace LorviNo.Tests
                 Assert.Equal("0", Panel.Text(panel, "MacCount"));
                 Assert.Contains("sn=SN-OFF-1&deviceid=" + dids[used] + "&mac=001122334455&", File.ReadAllText(Order + ".txt"));
                 Assert.True(Gui.WaitFor(() => Panel.Text(Gui.OpenForms<Form1>().Single(), "ProductionNum_Text") == "1", 5));
-                JObject stored = JObject.Parse((string)Sql(Order, "select keys from keys where sn='SN-OFF-1' and copy_date is not null"));
+                JObject stored = JObject.Parse((string)World.Sql(Order, "select keys from keys where sn='SN-OFF-1' and copy_date is not null"));
                 Assert.Equal(dids[used], (string)stored["did"]);
                 Assert.Equal("001122334455", (string)stored["mac"]);
 
@@ -252,7 +234,7 @@ namespace LorviNo.Tests
                 Assert.True(Opens(mac, FileShare.None));
                 Assert.Equal("1", Panel.Text(panel, "DIDCount"));
                 Assert.False(File.Exists(Order + ".txt"));
-                Assert.Equal(0L, Sql(Order, "select count(*) from keys"));
+                Assert.Equal(0L, World.Sql(Order, "select count(*) from keys"));
             }
         }
 
@@ -264,7 +246,7 @@ namespace LorviNo.Tests
             using (TvPort port = new TvPort(115, "V1", "CT"))
             {
                 OperationPanel panel = Panel.Submit(World.MainWindow(3), port.Name, Order);
-                Sql(Order, "insert into keys(sn,keys) values('SN-DB-1',@p0)", KeyRow("LVDB0001", "A0B1C2D3E4F5"));
+                World.Sql(Order, "insert into keys(sn,keys) values('SN-DB-1',@p0)", KeyRow("LVDB0001", "A0B1C2D3E4F5"));
                 Panel.Scan(panel, "SN-DB-1");
                 Assert.Equal("OK", Panel.Result(panel));
                 Assert.Equal(Encoding.ASCII.GetBytes("LVDB0001"), port.Board.Stored("DID"));
@@ -299,7 +281,7 @@ namespace LorviNo.Tests
                     Assert.Equal(stock - 1, World.Server.StockCount("DeviceID"));
                     Assert.Equal((stock - 1).ToString(), Panel.Text(panel, "DIDCount"));
                     Assert.Equal("V8-T653T01-LF1V001", Panel.Text(panel, "SVText"));
-                    string did = (string)JObject.Parse((string)Sql(order, "select keys from keys where sn='SN-ONL-1'"))["did"];
+                    string did = (string)JObject.Parse((string)World.Sql(order, "select keys from keys where sn='SN-ONL-1'"))["did"];
                     Assert.Equal(Encoding.ASCII.GetBytes(did), port.Board.Stored("DID"));
                     Assert.Equal(Bytes(6, 20), port.Board.Stored("MAC"));
                     Assert.True(File.Exists(online));

@@ -180,7 +180,7 @@ namespace LorviNo.Tests
                     World.Server.Start();
                 }
                 Assert.True(Gui.WaitFor(() => World.Server.ErrorReports.Any(r => r.Fields["title"] == "Fail to get GetOrderRemainKeyCount"), 40));
-                Assert.True(Gui.WaitFor(() => ServerTests.Count("select count(*) from ErrorReport where report_date is not null and content like 'title=Fail+to+get+GetOrderRemainKeyCount%'") == 1, 5));
+                Assert.True(Gui.WaitFor(() => (long)World.Sql("Error", "select count(*) from ErrorReport where report_date is not null and content like 'title=Fail+to+get+GetOrderRemainKeyCount%'") == 1, 5));
             }
         }
 
@@ -194,11 +194,11 @@ namespace LorviNo.Tests
                 World.Server.RefuseReports = true;
                 Panel.Scan(panel, "SN-DELAYED-1");
                 Assert.Equal("NG", Panel.Result(panel));
-                Assert.Equal(1, ServerTests.Count("select count(*) from CopyDelayReport where report_date is null and content like 'sn=SN-DELAYED-1&%'"));
+                Assert.Equal(1, (long)World.Sql("Error", "select count(*) from CopyDelayReport where report_date is null and content like 'sn=SN-DELAYED-1&%'"));
 
                 World.Server.RefuseReports = false;
                 Assert.True(Gui.WaitFor(() => World.Server.Reports.Any(r => ReportOf(r, "SN-DELAYED-1")), 40));
-                Assert.True(Gui.WaitFor(() => ServerTests.Count("select count(*) from CopyDelayReport where report_date is not null") == 1, 5));
+                Assert.True(Gui.WaitFor(() => (long)World.Sql("Error", "select count(*) from CopyDelayReport where report_date is not null") == 1, 5));
             }
         }
 

@@ -30,16 +30,6 @@ namespace LorviNo.Tests
             Directory.CreateDirectory(Path.Combine(World.Base, "Keys"));
         }
 
-        private static object Query(string order, string sql)
-        {
-            using (SQLiteConnection db = new SQLiteConnection("data source=" + Database(order)))
-            {
-                db.Open();
-                object value = new SQLiteCommand(sql, db).ExecuteScalar();
-                return value is DBNull ? null : value;
-            }
-        }
-
         /// <summary>
         /// A later submit of the order in a new main window: the first one builds the key
         /// database (through the Download dialog or from the package already downloaded).
@@ -64,14 +54,14 @@ namespace LorviNo.Tests
                 Assert.Null(Panel.Submit(World.MainWindow(0), port.Name, Order));
                 Assert.True(Gui.Shown(LResource.DownloadSuccess));
                 Assert.Equal(Order, World.Server.DownloadReports.Skip(reports).Single().Fields["ordernum"]);
-                Assert.Equal(10L, Query(Order, "select count(*) from keys where sn like 'LV24060303-00%' and copy_date is null"));
-                Assert.Equal(1L, Query(Order, "select status from mid where bid='" + Order + "'"));
-                Assert.Equal(0L, Query(Order, "select (select count(*) from report) + (select count(*) from rokuCustomer) + (select count(*) from whitebalance)"));
+                Assert.Equal(10L, World.Sql(Order, "select count(*) from keys where sn like 'LV24060303-00%' and copy_date is null"));
+                Assert.Equal(1L, World.Sql(Order, "select status from mid where bid='" + Order + "'"));
+                Assert.Equal(0L, World.Sql(Order, "select (select count(*) from report) + (select count(*) from rokuCustomer) + (select count(*) from whitebalance)"));
 
                 Fresh(null, Order);
                 OperationPanel panel = Panel.Submit(World.MainWindow(0), port.Name, Order);
                 Assert.Equal(new[] { Order, "LV32H3", "V8-T653T01-LF1V003", "63" }, new[] { "OrderText", "ClientTypeText", "SVText", "ProjectIDText" }.Select(l => Panel.Text(panel, l)));
-                Assert.Equal(10L, Query(Order, "select count(*) from keys"));
+                Assert.Equal(10L, World.Sql(Order, "select count(*) from keys"));
                 Assert.True(Gui.Shown(LResource.DownloadSuccess));
             }
         }
@@ -87,7 +77,7 @@ namespace LorviNo.Tests
                 Panel.Scan(panel, "LV24060303-0001");
                 Assert.Equal("OK", Panel.Result(panel));
 
-                JObject keys = JObject.Parse((string)Query(Order, "select keys from keys where sn='LV24060303-0001'"));
+                JObject keys = JObject.Parse((string)World.Sql(Order, "select keys from keys where sn='LV24060303-0001'"));
                 Assert.Equal(Encoding.ASCII.GetBytes((string)keys["did"]), port.Board.Stored("DID"));
                 Assert.Equal(SerialInit.HexToByte(((string)keys["mac"]).Replace("-", "")), port.Board.Stored("MAC"));
                 Assert.Equal(SerialInit.HexToByte((string)keys["hdcp"]), port.Board.Stored("HDCP"));
@@ -96,12 +86,12 @@ namespace LorviNo.Tests
                 Assert.Null(port.Board.Stored("ESN"));
                 Assert.Null(port.Board.Stored("HDCP22"));
 
-                string copied = Convert.ToString(Query(Order, "select cast(copy_date as text) from keys where sn='LV24060303-0001'"));
+                string copied = Convert.ToString(World.Sql(Order, "select cast(copy_date as text) from keys where sn='LV24060303-0001'"));
                 Assert.NotEmpty(copied);
                 Assert.True(Gui.WaitFor(() => Panel.Text(main, "ProductionNum_Text") == "1", 5));
                 FactoryServer.Record report = World.Server.PreloadReports.Last();
                 Assert.Equal(new[] { "LV24060303-0001", copied }, new[] { report.Fields["sn"], report.Fields["copydate"] });
-                Assert.NotNull(Query(Order, "select report_date from keys where sn='LV24060303-0001'"));
+                Assert.NotNull(World.Sql(Order, "select report_date from keys where sn='LV24060303-0001'"));
 
                 Panel.Scan(panel, "LV24060303-0099");
                 Assert.True(Gui.Shown(LResource.FindNullSnInDB + "LV24060303-0099"));
@@ -123,13 +113,13 @@ namespace LorviNo.Tests
                 Panel.Scan(panel, "LV24060303-0002");
                 Assert.Equal("OK", Panel.Result(panel));
 
-                string copied = Convert.ToString(Query(Order, "select cast(copy_date as text) from keys where sn='LV24060303-0002'"));
-                Assert.Equal(1L, ServerTests.Count("select count(*) from CopyDelayReport where content='LV24060303-0002@" + copied + "' and url='" + World.Server.KeyServerUrl + "'"));
-                Assert.Null(Query(Order, "select report_date from keys where sn='LV24060303-0002'"));
+                string copied = Convert.ToString(World.Sql(Order, "select cast(copy_date as text) from keys where sn='LV24060303-0002'"));
+                Assert.Equal(1L, (long)World.Sql("Error", "select count(*) from CopyDelayReport where content='LV24060303-0002@" + copied + "' and url='" + World.Server.KeyServerUrl + "'"));
+                Assert.Null(World.Sql(Order, "select report_date from keys where sn='LV24060303-0002'"));
                 World.Server.RefuseReports = false;
                 Assert.True(Gui.WaitFor(() => World.Server.PreloadReports.Any(r => r.Fields["sn"] == "LV24060303-0002" && r.Fields["copydate"] == copied), 30));
-                Assert.True(Gui.WaitFor(() => ServerTests.Count("select count(*) from CopyDelayReport where report_date is null") == 0, 5));
-                Assert.NotNull(Query(Order, "select report_date from keys where sn='LV24060303-0002'"));
+                Assert.True(Gui.WaitFor(() => (long)World.Sql("Error", "select count(*) from CopyDelayReport where report_date is null") == 0, 5));
+                Assert.NotNull(World.Sql(Order, "select report_date from keys where sn='LV24060303-0002'"));
             }
         }
 
@@ -185,7 +175,7 @@ namespace LorviNo.Tests
                 Assert.True(Gui.Shown(LResource.WilluseLocalPID));
 
                 World.CloseAll();
-                Query(Order, "update mid set status='0'");
+                World.Sql(Order, "update mid set status='0'");
                 Gui.Reset();
                 Assert.Null(Panel.Submit(World.MainWindow(0), port.Name, Order));
                 Assert.Empty(Gui.Messages);
@@ -217,7 +207,7 @@ namespace LorviNo.Tests
                 Gui.Do(() => new Download(errorDB, address, 5000, null, null).Show());
                 Assert.True(Gui.WaitFor(() => Gui.Messages.Count == Array.IndexOf(cases, c) + 1 && !Gui.OpenForms<Download>().Any()));
                 Assert.StartsWith(c[3], Gui.Messages.Last());
-                Assert.Equal(1, ServerTests.Count("select count(*) from ErrorReport where content like '%" + c[0] + "%'"));
+                Assert.Equal(1, (long)World.Sql("Error", "select count(*) from ErrorReport where content like '%" + c[0] + "%'"));
                 Assert.False(File.Exists(Database(c[0])));
             }
         }

@@ -22,15 +22,6 @@ namespace LorviNo.Tests
             return window;
         }
 
-        public static long Count(string sql)
-        {
-            using (SQLiteConnection db = new SQLiteConnection("data source=" + Path.Combine(World.Base, "Error.db")))
-            {
-                db.Open();
-                return (long)new SQLiteCommand(sql, db).ExecuteScalar();
-            }
-        }
-
         [Fact]
         public void LoginSavesTheFactoryAndShowsItNextTime()
         {
@@ -91,7 +82,7 @@ namespace LorviNo.Tests
             Gui.Do(() => new Upgrade(errorDB, World.Server.CentralUrl + "/download/missing.zip", "F001").Show());
 
             Assert.True(Gui.WaitFor(() => Gui.Shown("Upgrade download failed")));
-            Assert.Equal(1, Count("select count(*) from ErrorReport where content like '%missing.zip%'"));
+            Assert.Equal(1, (long)World.Sql("Error", "select count(*) from ErrorReport where content like '%missing.zip%'"));
         }
 
         [Fact]
@@ -110,18 +101,14 @@ namespace LorviNo.Tests
         {
             World.Fresh();
             Form1 main = World.MainWindow(0);
-            using (SQLiteConnection db = new SQLiteConnection("data source=" + Path.Combine(World.Base, "Error.db")))
-            {
-                db.Open();
-                new SQLiteCommand("insert into ErrorReport(url,content,report_date) values('u','old',datetime('now','-31 day')),('u','recent',datetime('now','-2 day')),('u','unsent',null)", db).ExecuteNonQuery();
-                new SQLiteCommand("insert into CopyDelayReport(bid,url,content,report_date) values('b','u','old',datetime('now','-40 day')),('b','u','recent',datetime('now'))", db).ExecuteNonQuery();
-            }
+            World.Sql("Error", "insert into ErrorReport(url,content,report_date) values('u','old',datetime('now','-31 day')),('u','recent',datetime('now','-2 day')),('u','unsent',null)");
+            World.Sql("Error", "insert into CopyDelayReport(bid,url,content,report_date) values('b','u','old',datetime('now','-40 day')),('b','u','recent',datetime('now'))");
             World.Click(main, "OrderSubmit");
 
-            Assert.Equal(0, Count("select count(*) from ErrorReport where content='old'"));
-            Assert.Equal(2, Count("select count(*) from ErrorReport"));
-            Assert.Equal(0, Count("select count(*) from CopyDelayReport where content='old'"));
-            Assert.Equal(1, Count("select count(*) from CopyDelayReport"));
+            Assert.Equal(0, (long)World.Sql("Error", "select count(*) from ErrorReport where content='old'"));
+            Assert.Equal(2, (long)World.Sql("Error", "select count(*) from ErrorReport"));
+            Assert.Equal(0, (long)World.Sql("Error", "select count(*) from CopyDelayReport where content='old'"));
+            Assert.Equal(1, (long)World.Sql("Error", "select count(*) from CopyDelayReport"));
         }
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -93,6 +94,26 @@ namespace LorviNo.Tests
                     form.Dispose();
                 }
             });
+        }
+
+        /// <summary>
+        /// Runs sql on Error.db (db "Error") or on the order key database Keys\&lt;db&gt;.db, with
+        /// values as @p0, @p1, ...; NULL comes back as null.
+        /// </summary>
+        public static object Sql(string db, string sql, params object[] values)
+        {
+            string file = db == "Error" ? Path.Combine(Base, "Error.db") : Path.Combine(Base, "Keys", db + ".db");
+            using (SQLiteConnection connection = new SQLiteConnection("data source=" + file))
+            {
+                connection.Open();
+                SQLiteCommand command = new SQLiteCommand(sql, connection);
+                for (int i = 0; i < values.Length; i++)
+                {
+                    command.Parameters.AddWithValue("@p" + i, values[i]);
+                }
+                object value = command.ExecuteScalar();
+                return value is DBNull ? null : value;
+            }
         }
 
         public static Form1 MainWindow(int enable)
