@@ -138,8 +138,6 @@ namespace LorviNo
 
     public class WhiteBalanceList
     {
-        public string code { get; set; }
-        public string msg { get; set; }
         public WhiteBalanceInfo whiteBalanceInfo { get; set; }
     }
 
@@ -160,8 +158,6 @@ namespace LorviNo
 
     public class UpgradeMsgList
     {
-        public string code { get; set; }
-        public string msg { get; set; }
         public UpgradeMsg upgrade { get; set; }
     }
 
@@ -173,7 +169,6 @@ namespace LorviNo
 
     public class LoginOutput
     {
-        public string code { get; set; }
         public string msg { get; set; }
         public string factoryname { get; set; }
         public string factorynum { get; set; }
