@@ -10,7 +10,7 @@ namespace LorviNo
             // The key must already exist in appSettings, otherwise this throws.
             configuration.AppSettings.Settings[obj].Value = obj2;
             configuration.Save(ConfigurationSaveMode.Modified);
-            // Drops the cached section so ReadConfig returns the newly saved value.
+            // Drops the cached section; ReadConfig reads the saved file itself.
             ConfigurationManager.RefreshSection("appSettings");
         }
 

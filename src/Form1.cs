@@ -959,7 +959,6 @@ namespace LorviNo
 
         private void skinButton1_Click(object sender, EventArgs e)
         {
-            SaveJsonConfig("COM", "COM3");
             string Path = null;
             openFileDialog1.Filter = "WBConfig file|*.wba";
             openFileDialog1.FileName = "";

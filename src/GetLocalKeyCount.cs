@@ -533,7 +533,7 @@ namespace LorviNo
                                 else if (keytype == "WiDi") { keytype = "WiDi"; }
                                 else if (keytype == "CIKEY") { keytype = "CI_PLUS_KEY"; }
                                 else if (keytype == "MGK") { keytype = "MGK_KEY"; }
-                                else if (keytype == "Attestation") { keytype = "Attestation"; }
+                                else if (keytype == "Attestation") { keytype = "Attestation_key"; }
                                 string keyvalue;
                                 string atid;
                                 if (CommonMethod.GetKeys(localmidList.host, keytype, SN, localmidList.keytype[keytype], errorDBNow, out keyvalue, out error, order, out atid))

@@ -637,7 +637,7 @@ namespace LorviNo
                     }
                     else
                     {
-                        CommonMethod.ReportErrormsg("Fail to get ciplus count", res8.StatusDescription + "\r\n" + res8.Html + "\r\nAddress: " + Getitem.URL + "\r\nPostdata: " + Getitem.Postdata, errorDBNow);
+                        CommonMethod.ReportErrormsg("Fail to get attestation count", res8.StatusDescription + "\r\n" + res8.Html + "\r\nAddress: " + Getitem.URL + "\r\nPostdata: " + Getitem.Postdata, errorDBNow);
                         SetKeyCountStatus(AttestationCount, res8.StatusDescription, 1);
                         return false;
                     }

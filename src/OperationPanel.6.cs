@@ -200,7 +200,7 @@ namespace LorviNo
             keyInfo = new KeyInfo();
             SetInitialStatus();
             
-            // Abort, then poll every 100 ms until the thread reports Aborted, so the counter is
+            // Abort, then poll every 100 ms until the thread has ended, so the counter is
             // reset only once the writing run has stopped. This loop blocks the UI thread while it
             // waits.
             if (WritekeyThread != null && WritekeyThread.IsAlive)
@@ -211,7 +211,6 @@ namespace LorviNo
                 {
                     timer1.Stop();
                 }
-                // Mono never reports an aborted thread as Aborted, so this waits for it to end.
                 while (WritekeyThread.IsAlive)
                 {
                     Thread.Sleep(100);

@@ -3,7 +3,7 @@ using System.Configuration;
 namespace LorviNo
 {
     /// <summary>
-    /// Holds shared constant settings such as the server URL.
+    /// Holds shared settings such as the server URL.
     /// </summary>
     class StructList
     {

@@ -18,10 +18,9 @@ namespace LorviNo.Tests
         }
 
         [Theory]
-        [InlineData("offline", "offline", false, true)]
-        [InlineData("masteruser", "masteruser", true, false)]
-        [InlineData("", "", false, false)]
-        public void LoginWithoutSavedFactoryOpensTheMainWindow(string account, string password, bool manualDatabase, bool unlocked)
+        [InlineData("masteruser", "masteruser", true)]
+        [InlineData("", "", false)]
+        public void LoginWithoutSavedFactoryOpensTheMainWindow(string account, string password, bool manualDatabase)
         {
             World.Fresh(config => { config["ChannelSelect"] = "Asia"; config["Baudrate"] = "9600"; config["LastOrder"] = "ORDER7"; });
             login window = Gui.Run(() => { login l = new login(); l.Show(); return l; });
@@ -48,8 +47,8 @@ namespace LorviNo.Tests
                 Assert.Equal("English", Gui.Find<ComboBox>(main, "SHOPList").SelectedItem);
                 Assert.Equal("ORDER7", Gui.Find<TextBox>(main, "OrderText").Text);
                 Assert.Equal(manualDatabase, Gui.Find<Button>(main, "CreateKeyManually").Visible);
-                Assert.Equal(unlocked, Gui.Find<ComboBox>(main, "ChannelList").Enabled);
-                Assert.Equal(unlocked, Gui.Find<CheckBox>(main, "Preload").Enabled);
+                Assert.False(Gui.Find<ComboBox>(main, "ChannelList").Enabled);
+                Assert.False(Gui.Find<CheckBox>(main, "Preload").Enabled);
             });
         }
 
@@ -98,6 +97,7 @@ namespace LorviNo.Tests
             string wba = Path.Combine(World.Base, "test.wba");
             File.WriteAllText(wba, "[WBA value:]\r\nHDMI white R:=128\r\nHDMI white G:=127\r\nHDMI white B:=126\r\nCool white R:=-4\r\nCool white G:=-3\r\nCool white B:=0\r\nWarm white R:=5\r\nWarm white G:=-6\r\nWarm white B:=-7\r\n");
             Form1 main = World.MainWindow(3);
+            string com = Gui.Run(() => { ComboBox box = Gui.Find<ComboBox>(main, "TVCOM"); box.SelectedIndex = 0; return (string)box.SelectedItem; });
             Gui.ChooseFile(wba);
             World.Click(main, "skinButton1");
 
@@ -107,6 +107,7 @@ namespace LorviNo.Tests
             Assert.Equal(new byte[] { 252, 253, 0 }, setting.CoolRGB);
             Assert.Equal(new byte[] { 5, 250, 249 }, setting.WarmRGB);
             Assert.Equal(wba, (string)SavedConfig()["WhiteBalancePath"]);
+            Assert.Equal(com, (string)SavedConfig()["COM"]);
             Gui.Do(() => Gui.Find<CheckBox>(main, "WriteWB").Checked = true);
             Assert.Equal("True", (string)SavedConfig()["WriteWhiteBalance"]);
 
@@ -115,6 +116,7 @@ namespace LorviNo.Tests
             Gui.Do(() =>
             {
                 Assert.Equal(wba, Gui.Find<TextBox>(main, "WBPath").Text);
+                Assert.Equal(com, Gui.Find<ComboBox>(main, "TVCOM").SelectedItem);
                 Assert.True(Gui.Find<CheckBox>(main, "WriteWB").Checked);
             });
         }

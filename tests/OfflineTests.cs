@@ -105,7 +105,9 @@ namespace LorviNo.Tests
                 Assert.All(types, type => Assert.True(Directory.Exists(Folder("Demo", type))));
                 Assert.True(Directory.Exists(Path.Combine(World.Base, "download")));
 
-                OperationPanel panel = Panel.Submit(Gui.OpenForms<Form1>().Single(), port.Name, Order);
+                Form1 main = Gui.OpenForms<Form1>().Single();
+                Assert.True(Gui.Run(() => Gui.Find<ComboBox>(main, "ChannelList").Enabled && Gui.Find<CheckBox>(main, "Preload").Enabled));
+                OperationPanel panel = Panel.Submit(main, port.Name, Order);
                 Assert.True(Gui.Shown(LResource.LocalKeyMode));
                 Assert.Equal("58", Panel.Text(panel, "ProjectIDText"));
                 Assert.Equal("keys,mid,report", World.Sql(Order, "select group_concat(name) from (select name from sqlite_master where type='table' order by name)"));
@@ -267,6 +269,7 @@ namespace LorviNo.Tests
                 config["WriteDone"]["SoftwareVersion"] = true;
             });
             string online = Put(order, "DeviceID", "Online", new byte[0]);
+            Put(order, "Attestation", "Online", new byte[0]);
             string mac = Put(order, "MAC", "1.bin", Bytes(6, 20));
             try
             {
@@ -274,6 +277,7 @@ namespace LorviNo.Tests
                 {
                     OperationPanel panel = Panel.Submit(World.MainWindow(3), port.Name, order);
                     int stock = World.Server.StockCount("DeviceID");
+                    int attestations = World.Server.StockCount("Attestation_key");
                     Assert.Equal(stock.ToString(), Panel.Text(panel, "DIDCount"));
 
                     Panel.Scan(panel, "SN-ONL-1");
@@ -281,8 +285,10 @@ namespace LorviNo.Tests
                     Assert.Equal(stock - 1, World.Server.StockCount("DeviceID"));
                     Assert.Equal((stock - 1).ToString(), Panel.Text(panel, "DIDCount"));
                     Assert.Equal("V8-T653T01-LF1V001", Panel.Text(panel, "SVText"));
-                    string did = (string)JObject.Parse((string)World.Sql(order, "select keys from keys where sn='SN-ONL-1'"))["did"];
-                    Assert.Equal(Encoding.ASCII.GetBytes(did), port.Board.Stored("DID"));
+                    JObject keys = JObject.Parse((string)World.Sql(order, "select keys from keys where sn='SN-ONL-1'"));
+                    Assert.Equal(Encoding.ASCII.GetBytes((string)keys["did"]), port.Board.Stored("DID"));
+                    Assert.Equal(attestations - 1, World.Server.StockCount("Attestation_key"));
+                    Assert.Equal(SerialInit.HexToByte((string)keys["attestation"]), port.Board.Stored("Attestation"));
                     Assert.Equal(Bytes(6, 20), port.Board.Stored("MAC"));
                     Assert.True(File.Exists(online));
                     Assert.False(File.Exists(mac));

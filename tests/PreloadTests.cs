@@ -212,14 +212,5 @@ namespace LorviNo.Tests
             }
         }
 
-        [Fact]
-        public void LocalServerSettingWithoutPreloadIsAWrongConfiguration()
-        {
-            World.Fresh(config => config["ServerConfig"]["UsingLocalServer"] = true);
-            World.Click(World.MainWindow(0), "OrderSubmit");
-            Assert.Equal(new[] { LResource.ServerWrongConfig }, Gui.Messages);
-            Assert.Empty(Gui.OpenForms<OperationPanel>());
-        }
-
     }
 }

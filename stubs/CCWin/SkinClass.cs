@@ -3,19 +3,11 @@ namespace CCWin.SkinClass
 {
     public enum ControlState
     {
-        Normal,
-        Hover,
-        Pressed,
-        Focused
+        Normal
     }
 
     public enum RoundStyle
     {
-        None,
-        All,
-        Left,
-        Right,
-        Top,
-        Bottom
+        All
     }
 }

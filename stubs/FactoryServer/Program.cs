@@ -1,5 +1,5 @@
 // Runs the factory server stand-in (see Server.cs) until Ctrl+C.
-// FactoryServer.exe [--port 18080] [--data factory-data.json] [--out factory-server-out]
+// FactoryServer.exe [--port 18080] [--out factory-server-out]
 using System;
 using System.IO;
 using System.Threading;
@@ -24,9 +24,6 @@ namespace FactoryServer
                     case "--port":
                         port = int.Parse(args[i + 1]);
                         break;
-                    case "--data":
-                        dataFile = args[i + 1];
-                        break;
                     case "--out":
                         outDir = args[i + 1];
                         break;
@@ -37,7 +34,7 @@ namespace FactoryServer
             }
             if (args.Length % 2 != 0)
             {
-                Console.Error.WriteLine("Usage: FactoryServer.exe [--port 18080] [--data FILE] [--out DIR]");
+                Console.Error.WriteLine("Usage: FactoryServer.exe [--port 18080] [--out DIR]");
                 return 2;
             }
             Server server = new Server(port, dataFile, outDir);

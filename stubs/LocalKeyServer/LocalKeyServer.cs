@@ -46,14 +46,6 @@ namespace LocalKeyServer
             this.keysDir = keysDir;
         }
 
-        /// <summary>
-        /// The port listened on; with port 0 this is the one the system chose at Start.
-        /// </summary>
-        public int Port
-        {
-            get { return listener != null ? ((IPEndPoint)listener.LocalEndpoint).Port : port; }
-        }
-
         public void Start()
         {
             listener = new TcpListener(ip, port);
@@ -62,7 +54,7 @@ namespace LocalKeyServer
             running = true;
             acceptThread = new Thread(AcceptLoop) { IsBackground = true };
             acceptThread.Start();
-            Log("listening on " + ip + ":" + Port + ", keys folder " + Path.GetFullPath(keysDir));
+            Log("listening on " + ip + ":" + port + ", keys folder " + Path.GetFullPath(keysDir));
         }
 
         public void Stop()
