@@ -11,7 +11,7 @@ using Xunit;
 namespace LorviNo.Tests
 {
     [Collection("Program")]
-    public class BoardTests
+    public class BoardTests : ProgramTest
     {
         private const string Order = "LV24060101";
         private const string Version = "V8-T653T01-LF1V001";
@@ -130,7 +130,7 @@ namespace LorviNo.Tests
                 Assert.Equal("Null", Panel.Text(panel, "m_writedid"));
                 Assert.Equal("0", Panel.Text(panel, "UsingTime_Text"));
                 Assert.True(Gui.Run(() => Gui.Find<TextBox>(panel, "SNText").Enabled));
-                Thread.Sleep(5000);
+                Assert.False(Gui.Run(() => ((Thread)typeof(OperationPanel).GetField("WritekeyThread", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panel)).IsAlive));
                 Assert.Equal(new byte[] { 0 }, port.Board.Stored("ProjectId"));
                 Assert.Equal("Null", Panel.Text(panel, "m_writehdcp"));
             }

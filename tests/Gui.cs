@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
 using System.Windows.Forms;
+using HarmonyLib;
 
 namespace LorviNo.Tests
 {
@@ -17,14 +19,24 @@ namespace LorviNo.Tests
         private static Form host;
         private static readonly List<KeyValuePair<string, DialogResult>> answers = new List<KeyValuePair<string, DialogResult>>();
         private static string fileToChoose;
-        private static readonly HashSet<Form> seen = new HashSet<Form>();
+        private static readonly Dictionary<Form, DialogResult> seen = new Dictionary<Form, DialogResult>();
         public static readonly List<string> Messages = new List<string>();
+        private static readonly object textLock = new object();
 
         private static void Start()
         {
             if (host != null)
             {
                 return;
+            }
+            // Mono draws and measures text through libgdiplus, which corrupts its heap (and the
+            // test host crashes) when two threads use one font, or Windows Forms' one measuring
+            // context, at once; the program shows message boxes from its worker threads, so text
+            // is drawn and measured by one thread at a time.
+            Harmony harmony = new Harmony("LorviNo.Tests");
+            foreach (MethodInfo method in typeof(Graphics).GetMethods().Where(m => m.Name == "DrawString" || m.Name == "MeasureString" || m.Name == "MeasureCharacterRanges"))
+            {
+                harmony.Patch(method, new HarmonyMethod(typeof(Gui), nameof(EnterText)), finalizer: new HarmonyMethod(typeof(Gui), nameof(LeaveText)));
             }
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(() =>
@@ -43,6 +55,16 @@ namespace LorviNo.Tests
             ready.WaitOne();
         }
 
+        private static void EnterText()
+        {
+            Monitor.Enter(textLock);
+        }
+
+        private static void LeaveText()
+        {
+            Monitor.Exit(textLock);
+        }
+
         private static void AnswerMessageBoxes()
         {
             foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
@@ -56,24 +78,51 @@ namespace LorviNo.Tests
                     ((Button)Private(dialog, "openSaveButton")).PerformClick();
                     continue;
                 }
-                if (form.GetType().Name != "MessageBoxForm" || seen.Contains(form))
+                if (form.GetType().Name != "MessageBoxForm" || !form.Visible)
                 {
                     continue;
                 }
-                seen.Add(form);
-                string text = (string)Private(form, "msgbox_text");
-                MessageBoxButtons buttons = (MessageBoxButtons)Private(form, "msgbox_buttons");
-                DialogResult answer = buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel ? DialogResult.Yes : DialogResult.OK;
+                // A box is visible once its modal loop runs; the answer is posted on every tick
+                // until the box is gone, since one posted before the loop took it would be lost.
+                DialogResult answer;
                 lock (Messages)
                 {
-                    Messages.Add(text);
-                    KeyValuePair<string, DialogResult> rule = answers.FirstOrDefault(a => text.Contains(a.Key));
-                    if (rule.Key != null)
+                    if (!seen.TryGetValue(form, out answer))
                     {
-                        answer = rule.Value;
+                        string text = (string)Private(form, "msgbox_text");
+                        MessageBoxButtons buttons = (MessageBoxButtons)Private(form, "msgbox_buttons");
+                        answer = buttons == MessageBoxButtons.YesNo || buttons == MessageBoxButtons.YesNoCancel ? DialogResult.Yes : DialogResult.OK;
+                        Messages.Add(text);
+                        KeyValuePair<string, DialogResult> rule = answers.FirstOrDefault(a => text.Contains(a.Key));
+                        if (rule.Key != null)
+                        {
+                            answer = rule.Value;
+                        }
+                        seen[form] = answer;
                     }
                 }
-                form.BeginInvoke(new Action(() => { form.DialogResult = answer; }));
+                Post(form, () => form.DialogResult = answer);
+            }
+        }
+
+        /// <summary>
+        /// Runs action on the thread of form, which shows its modal loop there, while it is visible.
+        /// </summary>
+        public static void Post(Form form, Action action)
+        {
+            try
+            {
+                form.BeginInvoke(new Action(() =>
+                {
+                    if (form.Visible)
+                    {
+                        action();
+                    }
+                }));
+            }
+            catch (InvalidOperationException)
+            {
+                // The form closed and lost its handle meanwhile.
             }
         }
 
@@ -161,6 +210,14 @@ namespace LorviNo.Tests
         public static T Find<T>(Control parent, string name) where T : Control
         {
             return (T)parent.Controls.Find(name, true)[0];
+        }
+
+        /// <summary>
+        /// The forms open besides the window host, on the window thread.
+        /// </summary>
+        public static Form[] Windows()
+        {
+            return Application.OpenForms.Cast<Form>().Where(f => f != host).ToArray();
         }
 
         public static IEnumerable<T> OpenForms<T>() where T : Form

@@ -16,7 +16,7 @@ namespace LorviNo.Tests
     /// folder.
     /// </summary>
     [Collection("Program")]
-    public class LocalServerTests
+    public class LocalServerTests : ProgramTest
     {
         private const string Order = "LS24070101";
         private const string Version = "V8-T653T01-LS1V001";

@@ -10,7 +10,7 @@ using Xunit;
 namespace LorviNo.Tests
 {
     [Collection("Program")]
-    public class MainWindowTests
+    public class MainWindowTests : ProgramTest
     {
         private static JObject SavedConfig()
         {

@@ -13,7 +13,7 @@ namespace LorviNo.Tests
     /// and the order's local key database, no server.
     /// </summary>
     [Collection("Program")]
-    public class OfflineTests
+    public class OfflineTests : ProgramTest
     {
         private const string Order = "OFF24060101";
 

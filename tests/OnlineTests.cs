@@ -10,7 +10,7 @@ using Xunit;
 namespace LorviNo.Tests
 {
     [Collection("Program")]
-    public class OnlineTests
+    public class OnlineTests : ProgramTest
     {
         private const string Order = "LV24060101";
 

@@ -11,7 +11,7 @@ using Xunit;
 namespace LorviNo.Tests
 {
     [Collection("Program")]
-    public class PreloadTests
+    public class PreloadTests : ProgramTest
     {
         private const string Order = "LV24060303";
         private static readonly string Package = Path.Combine(World.Base, "download", Order + ".json");

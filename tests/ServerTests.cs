@@ -8,7 +8,7 @@ using Xunit;
 namespace LorviNo.Tests
 {
     [Collection("Program")]
-    public class ServerTests
+    public class ServerTests : ProgramTest
     {
         private static login LogIn(string account, string password)
         {

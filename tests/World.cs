@@ -13,11 +13,17 @@ using Xunit;
 namespace LorviNo.Tests
 {
     /// <summary>
-    /// Every test class that opens the program's windows belongs to this collection, whose end
-    /// closes them, so that no window thread keeps the test run alive.
+    /// The test classes that open the program's windows, run one after another.
     /// </summary>
     [CollectionDefinition("Program")]
-    public class ProgramCollection : ICollectionFixture<ProgramCollection>, IDisposable
+    public class ProgramCollection
+    {
+    }
+
+    /// <summary>
+    /// A test of the program's windows: what it leaves open is closed after it.
+    /// </summary>
+    public abstract class ProgramTest : IDisposable
     {
         public void Dispose()
         {
@@ -70,14 +76,28 @@ namespace LorviNo.Tests
         }
 
         /// <summary>
-        /// Closes the program's windows after stopping their threads (a panel's focus thread
-        /// runs until the program ends; Form1's closing would end the test run).
+        /// Closes everything the program left open: a pass still running ends first, message
+        /// boxes are answered, Download and Upgrade end their downloads, other dialogs are
+        /// cancelled on their own threads; then the threads of the program's windows that run
+        /// until the program ends are stopped and the windows closed (Form1 only disposed: its
+        /// closing would end the test run), until only the test's window host is left.
         /// </summary>
         public static void CloseAll()
         {
-            Gui.Do(() =>
+            Gui.WaitFor(() => Gui.OpenForms<OperationPanel>().All(p => p.IsDisposed || Gui.Find<TextBox>(p, "SNText").Enabled));
+            bool closed = Gui.WaitFor(() =>
             {
-                foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f is Form1 || f is OperationPanel || f is login).ToArray())
+                Form[] open = Gui.Windows();
+                Form[] windows = open.Where(f => f is Form1 || f is OperationPanel || f is login).ToArray();
+                foreach (Form dialog in open.Except(windows).Where(f => f.Modal && !(f is Download || f is Upgrade)))
+                {
+                    Gui.Post(dialog, () => dialog.DialogResult = DialogResult.Cancel);
+                }
+                if (windows.Length < open.Length)
+                {
+                    return false;
+                }
+                foreach (Form form in windows)
                 {
                     foreach (FieldInfo field in form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => f.FieldType == typeof(Thread)))
                     {
@@ -93,7 +113,9 @@ namespace LorviNo.Tests
                     }
                     form.Dispose();
                 }
-            });
+                return windows.Length == 0;
+            }, 60);
+            Assert.True(closed, "Windows still open: " + string.Join(", ", Gui.Run(() => Gui.Windows().Select(f => f.GetType().Name + " " + f.Text))));
         }
 
         /// <summary>
