@@ -19,7 +19,7 @@ namespace LorviNo.Tests
         private static Form host;
         private static readonly List<KeyValuePair<string, DialogResult>> answers = new List<KeyValuePair<string, DialogResult>>();
         private static string fileToChoose;
-        private static readonly Dictionary<Form, DialogResult> seen = new Dictionary<Form, DialogResult>();
+        private static readonly Dictionary<Form, KeyValuePair<DialogResult, DateTime>> seen = new Dictionary<Form, KeyValuePair<DialogResult, DateTime>>();
         public static readonly List<string> Messages = new List<string>();
         private static readonly object textLock = new object();
 
@@ -38,6 +38,14 @@ namespace LorviNo.Tests
             {
                 harmony.Patch(method, new HarmonyMethod(typeof(Gui), nameof(EnterText)), finalizer: new HarmonyMethod(typeof(Gui), nameof(LeaveText)));
             }
+            // An exception that escapes a window's message handler goes to Mono's
+            // Application.OnThreadException, which without a handler shows its own dialog or,
+            // on a thread pool thread, closes every form (Form1's closing then ends the test
+            // host). Mono throws one itself when a message box shown on a pool thread is
+            // destroyed (ApplicationContext.OnMainFormClosed finds no main form). The tests go on
+            // as an operator who presses Continue on the exception dialog; the exception is
+            // written to the test output.
+            Application.ThreadException += (sender, e) => Console.Error.WriteLine(e.Exception);
             ManualResetEvent ready = new ManualResetEvent(false);
             Thread thread = new Thread(() =>
             {
@@ -67,7 +75,7 @@ namespace LorviNo.Tests
 
         private static void AnswerMessageBoxes()
         {
-            foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+            foreach (Form form in Windows())
             {
                 if (form.GetType().Name == "DialogForm" && form.Visible && fileToChoose != null)
                 {
@@ -78,16 +86,27 @@ namespace LorviNo.Tests
                     ((Button)Private(dialog, "openSaveButton")).PerformClick();
                     continue;
                 }
-                if (form.GetType().Name != "MessageBoxForm" || !form.Visible)
+                if (form.GetType().Name != "MessageBoxForm" || !form.Visible || (bool)Private(form, "closing"))
                 {
                     continue;
                 }
-                // A box is visible once its modal loop runs; the answer is posted on every tick
-                // until the box is gone, since one posted before the loop took it would be lost.
+                // A box is visible once its modal loop runs, and the answer is posted then; one
+                // posted before the loop took it would be lost. It is posted again each second
+                // the box stays open and is not closing: a box closing on another thread may lose
+                // its window while the answer is being posted, and Mono then makes a new one.
+                KeyValuePair<DialogResult, DateTime> last;
                 DialogResult answer;
                 lock (Messages)
                 {
-                    if (!seen.TryGetValue(form, out answer))
+                    if (seen.TryGetValue(form, out last))
+                    {
+                        if (DateTime.Now < last.Value)
+                        {
+                            continue;
+                        }
+                        answer = last.Key;
+                    }
+                    else
                     {
                         string text = (string)Private(form, "msgbox_text");
                         MessageBoxButtons buttons = (MessageBoxButtons)Private(form, "msgbox_buttons");
@@ -98,8 +117,8 @@ namespace LorviNo.Tests
                         {
                             answer = rule.Value;
                         }
-                        seen[form] = answer;
                     }
+                    seen[form] = new KeyValuePair<DialogResult, DateTime>(answer, DateTime.Now.AddSeconds(1));
                 }
                 Post(form, () => form.DialogResult = answer);
             }
@@ -213,16 +232,20 @@ namespace LorviNo.Tests
         }
 
         /// <summary>
-        /// The forms open besides the window host, on the window thread.
+        /// The forms open besides the window host. Forms open and close on several threads; Mono
+        /// adds and removes them under the collection's lock, so they are read under it too.
         /// </summary>
         public static Form[] Windows()
         {
-            return Application.OpenForms.Cast<Form>().Where(f => f != host).ToArray();
+            lock (Application.OpenForms)
+            {
+                return Application.OpenForms.Cast<Form>().Where(f => f != host).ToArray();
+            }
         }
 
         public static IEnumerable<T> OpenForms<T>() where T : Form
         {
-            return Application.OpenForms.OfType<T>().ToArray();
+            return Windows().OfType<T>().ToArray();
         }
     }
 }

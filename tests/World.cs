@@ -89,7 +89,7 @@ namespace LorviNo.Tests
             {
                 Form[] open = Gui.Windows();
                 Form[] windows = open.Where(f => f is Form1 || f is OperationPanel || f is login).ToArray();
-                foreach (Form dialog in open.Except(windows).Where(f => f.Modal && !(f is Download || f is Upgrade)))
+                foreach (Form dialog in open.Except(windows).Where(f => f.Modal && !(f is Download || f is Upgrade) && f.GetType().Name != "MessageBoxForm"))
                 {
                     Gui.Post(dialog, () => dialog.DialogResult = DialogResult.Cancel);
                 }
