@@ -161,7 +161,7 @@ namespace LorviNo.Tests
                 Assert.False(Ticked(panel, "WriteDID"));
                 Panel.Scan(panel, "LS-5");
                 Assert.True(Gui.WaitFor(() => Gui.Shown("Error: LS-5 already copied"), 5));
-                Assert.True(Gui.Run(() => Gui.Find<TextBox>(panel, "SNText").Enabled && !panel.IsDisposed));
+                Assert.True(Gui.WaitFor(() => Gui.Find<TextBox>(panel, "SNText").Enabled && !panel.IsDisposed, 5));
                 Assert.Null(port.Board.Stored("DID"));
             });
         }
