@@ -71,7 +71,7 @@ namespace LorviNo
 
                     default:
                         result = "Can find the key type";
-                        break;
+                        return false;
                 }
             }
             return true;

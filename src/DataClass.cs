@@ -58,6 +58,7 @@ namespace LorviNo
         public int LocalWidevineSize { get; set; }
         public int LocalCiSize { get; set; }
         public int LocalMGKSize { get; set; }
+        public int LocalAttestationSize { get; set; }
         public bool NoDoublewrite { get; set; }
         public bool BarcodeLimit { get; set; }
         public int BarcodeLength { get; set; }

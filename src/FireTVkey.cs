@@ -35,6 +35,7 @@ namespace LorviNo
                     CommonMethod.CreateDirectory(AppDomain.CurrentDomain.BaseDirectory + "\\burningkey\\" + order + "\\MAC");
                     if (!LocalTxtRecord.LocalRecord(mac, filepath))
                     {
+                        error = "Fail to record MAC to " + filepath;
                         return false;
                     }
                 }

@@ -505,20 +505,20 @@ namespace LorviNo
                     // is, and LocalDB may still be null.
                     if (CommonMethod.GetMidInfo(GetMidInfoUrl_Test, OrderText.Text.Trim(), CommonMethod.GetMacAddress(), "", "", ErrorDB, out midList1))
                     {
-                        if (UsinglocalIDCheck.Checked)
-                        {
-                            midList1.projectid = Custom_ProjectID;
-                            MessageBox.Show(LResource.WilluseLocalPID, "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
-                        }
-                        else if (midList1.projectid != Custom_ProjectID && Custom_ProjectID.Trim().Length > 0)
-                        {
-                            if (midList1.projectid != null && midList1.projectid.Trim().Length > 0)
-                                PID_Num.Value = Convert.ToDecimal(midList1.projectid);
-                            MessageBox.Show(LResource.WilluseOnlinePID, "", MessageBoxButtons.OK, MessageBoxIcon.Information);
-                        }
-
                         try
                         {
+                            if (UsinglocalIDCheck.Checked)
+                            {
+                                midList1.projectid = Custom_ProjectID;
+                                MessageBox.Show(LResource.WilluseLocalPID, "", MessageBoxButtons.OK, MessageBoxIcon.Warning);
+                            }
+                            else if (midList1.projectid != Custom_ProjectID && Custom_ProjectID.Trim().Length > 0)
+                            {
+                                if (midList1.projectid != null && midList1.projectid.Trim().Length > 0)
+                                    PID_Num.Value = Convert.ToDecimal(midList1.projectid);
+                                MessageBox.Show(LResource.WilluseOnlinePID, "", MessageBoxButtons.OK, MessageBoxIcon.Information);
+                            }
+
                             OperationPanel operation = new OperationPanel(this, LocalDB, ErrorDB, midAddress1, functionSetting1, WriteCheck1, ReadCheck1, WriteDone1, Preload.Checked, midList1, OrderText.Text.Trim());
                             operation.StartPosition = FormStartPosition.Manual;
                             if (this.Right + operation.Size.Width * formlocationmsg.Count > Screen.PrimaryScreen.Bounds.Width && LocationMark == true)
@@ -763,6 +763,7 @@ namespace LorviNo
                 functionSetting1.LocalWidevineSize = (int)o2["LocalSize"]["WIDEVINE"];
                 functionSetting1.LocalCiSize = (int)o2["LocalSize"]["CI"];
                 functionSetting1.LocalMGKSize = (int)o2["LocalSize"]["MGK"];
+                functionSetting1.LocalAttestationSize = (int)o2["LocalSize"]["ATTESTATION"];
                 functionSetting1.NoDoublewrite = (bool)o2["NodoubleWrite"];
                 functionSetting1.BarcodeLimit = (bool)o2["BarcodeLimit"];
                 functionSetting1.BarcodeLength = (int)o2["BarcodeLength"];

@@ -581,7 +581,7 @@ namespace LorviNo
         /// </summary>
         public void TextBoxFocus()
         {
-            while (true)
+            while (!this.IsDisposed)
             {
                 if (this.FocusMark)
                 {

@@ -50,16 +50,17 @@ namespace LorviNo
                     if (FunctionSettingNow.UsingLocalServer)
                     {
                         // keyInfo is cleared so the null check after the wait shows whether
-                        // anything assigned it during those 500 ms. If nothing does, the serial is
-                        // reported as missing from the database.
+                        // the server's answer carried keys. If not, the serial is reported as
+                        // missing from the database.
                         keyInfo = null;
+                        serverAnswered.Reset();
                         byte[] sendbyte = Encoding.UTF8.GetBytes("Code:" + SN);
                         // The send is started without a callback, so its completion and any send
                         // error are not observed here.
                         socket.BeginSend(sendbyte, 0, sendbyte.Length, SocketFlags.None, null, null);
-                        // This fixed wait runs on the UI thread, so the form does not respond for
-                        // half a second on every scan through the local server.
-                        Thread.Sleep(500);
+                        // This wait for ReceiveMessage to handle the answer runs on the UI thread,
+                        // so the form does not respond until then, ten seconds at most.
+                        serverAnswered.WaitOne(10000);
                         if (keyInfo != null)
                         {
                             this.WriteDID.Checked = (keyInfo.DID.Length > 0 && this.m_writedid.Text != LResource.Skip);

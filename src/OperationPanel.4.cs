@@ -329,7 +329,7 @@ namespace LorviNo
                         FileStream tempfile;
                         BinaryReader tempreader;
                         string Attestationvalue;
-                        if (GetLocalKeyCount.GetLocalHexKeys(orderNow, "Attestation", FunctionSettingNow.LocalCiSize, out tempfile, out tempreader, out Attestationvalue, out Attestationguid, out InfoPortRead, errorDBNow, ref localmidList, SN))
+                        if (GetLocalKeyCount.GetLocalHexKeys(orderNow, "Attestation", FunctionSettingNow.LocalAttestationSize, out tempfile, out tempreader, out Attestationvalue, out Attestationguid, out InfoPortRead, errorDBNow, ref localmidList, SN))
                         {
                             keyInfo.Attestation = Attestationvalue;
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal attestation=" + keyInfo.Attestation);

@@ -324,6 +324,7 @@ namespace LorviNo
                     // Other error texts are only shown, and receiving continues.
                     MessageBox.Show(recStr);
                 }
+                serverAnswered.Set();
                 //继续 开始下次接受
                 s.BeginReceive(buffer, 0, buffer.Length, SocketFlags.None, ReceiveMessage, s);//递归接受，当客户端发来消息时
             }

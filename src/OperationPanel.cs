@@ -46,6 +46,7 @@ namespace LorviNo
         private Thread WritekeyThread;
         private bool GetDBkeys = false;
         private Socket socket = null;
+        private AutoResetEvent serverAnswered = new AutoResetEvent(false);
 
         private System.ComponentModel.IContainer components;
         private CCWin.SkinControl.SkinGroupBox skinGroupBox1;

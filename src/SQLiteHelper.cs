@@ -147,9 +147,10 @@ namespace LorviNo
         public static bool InsertKeys(string dbPath, List<object[]> keys)
         {
             DbTransaction trans = null;
+            SQLiteConnection conn = null;
             try
             {
-                SQLiteConnection conn = new SQLiteConnection("data source=" + dbPath);
+                conn = new SQLiteConnection("data source=" + dbPath);
                 if (conn.State != ConnectionState.Open)
                 {
                     conn.Open();
@@ -178,6 +179,10 @@ namespace LorviNo
                 if (trans != null)
                 {
                     trans.Rollback();
+                }
+                if (conn != null)
+                {
+                    conn.Dispose();
                 }
                 Log.WriteErrorLog("\r\nFail to transfer key to DB:\r\n" + ex.Message);
                 return false;
@@ -484,6 +489,10 @@ namespace LorviNo
             }
             catch (Exception)
             {
+                if (trans != null)
+                {
+                    trans.Rollback();
+                }
                 return false;
             }
         }

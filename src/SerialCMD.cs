@@ -1107,10 +1107,8 @@ namespace LorviNo
                             {
                                 result[i4] = ACKhead3[2];
                             }
-                            // The log line is written before error is assigned, so it shows the
-                            // value error had when this branch was reached.
-                            Log.WriteInfoLog("Received ErrorACK:" + SerialInit.ByteToHex(ACKhead3) + "\r\n" + error);
                             error = "CRC16校验错误返回";
+                            Log.WriteInfoLog("Received ErrorACK:" + SerialInit.ByteToHex(ACKhead3) + "\r\n" + error);
                             return false;
                         }
                     }
@@ -1153,15 +1151,19 @@ namespace LorviNo
                                 int RS232EX_DATA_LENGTH2 = Comport.ReadByte();
                                 result[6] = (byte)RS232EX_DATA_LENGTH2;
                                 // Polls up to 20 times at 100 ms, about two seconds, for the rest
-                                // of the frame. After that it reads whatever is there.
+                                // of the frame. After that it reads on until the frame is in.
                                 for (int i4 = 0; ((Comport.BytesToRead < RS232EX_DATA_LENGTH2 - 2) && i4 < 20); i4++)
                                 {
                                     System.Threading.Thread.Sleep(100);
                                 }
-                                // SerialPort.Read may return fewer bytes than requested and its
-                                // return value is not checked. Any unfilled tail of result stays
-                                // zero and becomes part of data.
-                                Comport.Read(result, 7, RS232EX_DATA_LENGTH2 - 2);
+                                // SerialPort.Read may return fewer bytes than requested, so it is
+                                // called until the whole frame is in; a frame that stops coming
+                                // times out into the catch.
+                                int got = 0;
+                                while (got < RS232EX_DATA_LENGTH2 - 2)
+                                {
+                                    got += Comport.Read(result, 7 + got, RS232EX_DATA_LENGTH2 - 2 - got);
+                                }
                                 // A shorter timeout applies to any reads that follow within this
                                 // call.
                                 Comport.ReadTimeout = 200;
@@ -1193,7 +1195,11 @@ namespace LorviNo
                                 }
                                 // If totalLength-4 exceeds the 20480-byte result buffer from index
                                 // 9, Read throws. The catch then reports failure.
-                                Comport.Read(result, 9, totalLength - 4);
+                                int got = 0;
+                                while (got < totalLength - 4)
+                                {
+                                    got += Comport.Read(result, 9 + got, totalLength - 4 - got);
+                                }
                                 Comport.ReadTimeout = 200;
                                 var temp = SerialInit.ByteToHex(result.Skip(10).Take(totalLength - 4 - 3).ToArray());
                                 var temp2 = Encoding.ASCII.GetString(result.Skip(10).Take(totalLength - 4 - 3).ToArray());

@@ -54,10 +54,10 @@ namespace LorviNo
         }
         private void skinButton1_Click(object sender, EventArgs e)
         {
-            if (PwdText.Text == "masteruser" && AccountText.Text == "masteruser")
+            if (PwdText.Text == APPconfigHelper.ReadConfig("MasterPassword") as string && AccountText.Text == APPconfigHelper.ReadConfig("MasterAccount") as string)
             {
                 enable = 1;
-            }else if(PwdText.Text == "offline" && AccountText.Text == "offline")
+            }else if(PwdText.Text == APPconfigHelper.ReadConfig("OfflinePassword") as string && AccountText.Text == APPconfigHelper.ReadConfig("OfflineAccount") as string)
             {
                 enable = 3;
             }
@@ -91,7 +91,7 @@ namespace LorviNo
                         if (CommonMethod.CompareVersion(upgradeMsgList.upgrade.version, Assembly.GetExecutingAssembly().GetName().Version.ToString()))
                         {
 
-                            Upgrade upgrade = new Upgrade(ErrorDB, upgradeMsgList.upgrade.fileurl, loginOutput1.factorynum);
+                            Upgrade upgrade = new Upgrade(ErrorDB, upgradeMsgList.upgrade.fileurl, FactoryNum);
                             upgrade.Show();
                         }
                         else

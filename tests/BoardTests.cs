@@ -162,6 +162,7 @@ namespace LorviNo.Tests
                 Assert.Equal(new Point(10 + first.Width, 20 + size.Height), Gui.Run(() => panels[4].Location));
 
                 Gui.Do(() => panels[0].Close());
+                Assert.True(Gui.WaitFor(() => !((Thread)typeof(OperationPanel).GetField("SNTextFocus", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(panels[0])).IsAlive, 5));
                 Assert.Equal(new Point(10 + first.Width, 20), Gui.Run(() => panels[1].Location));
 
                 Panel.Scan(panels[1], "SN-NEXT-1");

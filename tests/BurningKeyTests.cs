@@ -85,7 +85,7 @@ namespace LorviNo.Tests
             Assert.False(Countkey.Countfile(folder, "DID", out result, out num));
             Assert.Contains("DID 40 byte", result);
 
-            Assert.True(Countkey.Countfile(folder, "Other", out result, out num));
+            Assert.False(Countkey.Countfile(folder, "Other", out result, out num));
             Assert.Equal("Can find the key type", result);
 
             File.WriteAllBytes(Path.Combine(folder, "c"), new byte[5]);

@@ -129,6 +129,7 @@ namespace LorviNo.Tests
             WithServer(121, true, new[] { "LS-2", "LS-3" }, (server, port, main) =>
             {
                 OperationPanel panel = Open(main, port);
+                server.AnswerDelay = 1000;
                 Panel.Scan(panel, "LS-2");
                 Assert.Equal("OK", Panel.Result(panel));
 

@@ -165,7 +165,7 @@ namespace LorviNo.Tests
         [Fact]
         public void ScanWritesOneKeyFilePerTickedTypeThenDeletesThemAndRecordsTheBoard()
         {
-            Fresh(Order);
+            Fresh(Order, config => config["LocalSize"]["CI"] = 3);
             string[] dids = { "LVDID" + new string('7', 33) + "01", "LVDID" + new string('7', 33) + "02" };
             string[] didFiles = dids.Select((did, i) => Put(Order, "DeviceID", i + ".did", Encoding.ASCII.GetBytes(did))).ToArray();
             byte[] mac = { 0x00, 0x11, 0x22, 0x33, 0x44, 0x55 };
@@ -173,6 +173,7 @@ namespace LorviNo.Tests
             Put(Order, "HDCPKEY", "1.bin", Bytes(308, 1));
             Put(Order, "ESN", "1.bin", Bytes(140, 2));
             Put(Order, "Widevine", "1.bin", Bytes(77, 3));
+            Put(Order, "Attestation", "1.bin", Bytes(5, 4));
             using (TvPort port = new TvPort(110, "V1", "CT"))
             {
                 OperationPanel panel = Panel.Submit(World.MainWindow(3), port.Name, Order);
@@ -190,6 +191,7 @@ namespace LorviNo.Tests
                 Assert.Equal(Bytes(308, 1), board.Stored("HDCP"));
                 Assert.Equal(Bytes(140, 2), board.Stored("ESN"));
                 Assert.Equal(Bytes(77, 3), board.Stored("Widevine"));
+                Assert.Equal(Bytes(5, 4), board.Stored("Attestation"));
                 Assert.Null(board.Stored("HDCP22"));
                 Assert.Equal(new byte[] { 58 }, board.Stored("ProjectId"));
 

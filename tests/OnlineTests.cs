@@ -91,6 +91,9 @@ namespace LorviNo.Tests
                 Form1 main = World.MainWindow(0);
                 Assert.Null(Panel.Submit(main, first.Name, "NO-SUCH-ORDER"));
                 Assert.True(Gui.Shown(LResource.GetMidInfoerror));
+                // A project id past the spinner's maximum opens no panel.
+                Assert.Null(Panel.Submit(main, first.Name, "LV24060404"));
+                Assert.Equal(7, Gui.Run(() => Gui.Find<NumericUpDown>(main, "PID_Num").Value));
 
                 OperationPanel panel = Panel.Submit(main, first.Name, Order);
                 Assert.True(Gui.Shown(LResource.WilluseOnlinePID));
@@ -127,6 +130,7 @@ namespace LorviNo.Tests
             {
                 OperationPanel panel = Panel.Submit(World.MainWindow(0), port.Name, "LV24060202");
                 Assert.Equal("", Panel.Text(panel, "ProductMsg_Text"));
+                port.Board.SlowTail = 2100;
                 Panel.Scan(panel, "SN-ONLINE-2");
                 Assert.Equal("OK", Panel.Result(panel));
 

@@ -140,6 +140,8 @@ namespace LorviNo.Tests
                 Form1 main = World.MainWindow(1);
                 Gui.Do(() => main.BeginInvoke(new Action(() => Gui.Find<Button>(main, "CreateKeyManually").PerformClick())));
                 Assert.True(Gui.WaitFor(() => Gui.OpenForms<CreateDBManually>().Any(f => f.Visible)));
+                // The package is still open in another program.
+                using (new FileStream(package, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
                 Gui.Do(() =>
                 {
                     CreateDBManually dialog = Gui.OpenForms<CreateDBManually>().Single();

@@ -49,6 +49,22 @@ namespace LorviNo.Tests
             Assert.Empty(Gui.OpenForms<Form1>());
             Assert.True(Gui.Run(() => window.Visible));
             Assert.Equal("", APPconfigHelper.ReadConfig("FactoryNum"));
+
+            // The built-in master account is the one the settings name.
+            APPconfigHelper.WriteConfig("MasterPassword", "factory-secret");
+            try
+            {
+                LogIn("masteruser", "masteruser");
+                lock (Gui.Messages)
+                {
+                    Assert.Equal(2, Gui.Messages.Count(m => m.StartsWith(LResource.LoginFail)));
+                }
+                Assert.Empty(Gui.OpenForms<Form1>());
+            }
+            finally
+            {
+                APPconfigHelper.WriteConfig("MasterPassword", "masteruser");
+            }
         }
 
         [Fact]

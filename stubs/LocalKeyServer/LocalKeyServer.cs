@@ -39,6 +39,11 @@ namespace LocalKeyServer
         private Thread acceptThread;
         private volatile bool running;
 
+        /// <summary>
+        /// Milliseconds each answer waits before it is sent, as on a busy server.
+        /// </summary>
+        public int AnswerDelay { get; set; }
+
         public Server(string ip, int port, string keysDir)
         {
             this.ip = IPAddress.Parse(ip);
@@ -120,6 +125,7 @@ namespace LocalKeyServer
                     string answer = Handle(request, ref order);
                     if (answer != null)
                     {
+                        Thread.Sleep(AnswerDelay);
                         client.Send(Encoding.UTF8.GetBytes(answer));
                         Log(peer + " -> " + answer);
                     }
