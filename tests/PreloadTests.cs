@@ -141,7 +141,7 @@ namespace LorviNo.Tests
                 Gui.Do(() => main.BeginInvoke(new Action(() => Gui.Find<Button>(main, "CreateKeyManually").PerformClick())));
                 Assert.True(Gui.WaitFor(() => Gui.OpenForms<CreateDBManually>().Any(f => f.Visible)));
                 // The package is still open in another program.
-                using (new FileStream(package, FileMode.Open, FileAccess.ReadWrite, FileShare.ReadWrite))
+                using (new FileStream(package, FileMode.Open, FileAccess.Read, FileShare.Read))
                 Gui.Do(() =>
                 {
                     CreateDBManually dialog = Gui.OpenForms<CreateDBManually>().Single();
