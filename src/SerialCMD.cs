@@ -2,7 +2,6 @@ using System;
 using System.IO.Ports;
 using System.Threading;
 using SXLibrary;
-using CrcTest;
 using System.Collections;
 using System.Linq;
 using System.Text;
@@ -1043,7 +1042,7 @@ namespace LorviNo
             string str = "";
             try
             {
-                string strcrc16 = CrcTest.Program.CalcCRC16(temparry);
+                string strcrc16 = CRC16.CalcCRC16(temparry);
                 // The CRC is appended only after the checksum input has been copied out, so it
                 // never covers itself.
                 templist.Add(SerialInit.HexToByte(strcrc16));
