@@ -6,27 +6,27 @@ namespace LorviNo
 
         public static void GetCRC32Table()
         {
-            uint num;
+            uint crc;
             Crc32Table = new uint[0x100];
-            int num2 = 0;
-            while (num2 < 0x100)
+            int index = 0;
+            while (index < 0x100)
             {
-                num = (uint) num2;
+                crc = (uint) index;
                 for (int i = 8; i > 0; i--)
                 {
-                    if ((num & 1) == 1)
+                    if ((crc & 1) == 1)
                     {
                         // Reflected form of the CRC-32 polynomial, so bits are processed least
                         // significant first.
-                        num = (num >> 1) ^ 0xedb88320;
+                        crc = (crc >> 1) ^ 0xedb88320;
                     }
                     else
                     {
-                        num = num >> 1;
+                        crc = crc >> 1;
                     }
                 }
-                Crc32Table[num2] = num;
-                num2++;
+                Crc32Table[index] = crc;
+                index++;
             }
         }
 
@@ -34,14 +34,14 @@ namespace LorviNo
         {
             GetCRC32Table();
             // Starts at all ones and is inverted on return, so an empty array yields 0.
-            uint num = uint.MaxValue;
+            uint crc = uint.MaxValue;
             int length = bytes.Length;
             for (int i = 0; i < length; i++)
             {
                 // The running value's low byte XOR the input byte selects the table entry.
-                num = (num >> 8) ^ Crc32Table[((int) (num & 0xff)) ^ bytes[i]];
+                crc = (crc >> 8) ^ Crc32Table[(crc & 0xff) ^ bytes[i]];
             }
-            return (num ^ uint.MaxValue);
+            return (crc ^ uint.MaxValue);
         }
     }
 }

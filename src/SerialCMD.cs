@@ -1039,22 +1039,19 @@ namespace LorviNo
                     templist2.Add(b);
             }
             templist2.CopyTo(temparry);
-            string str = "";
             try
             {
                 string strcrc16 = CRC16.CalcCRC16(temparry);
                 // The CRC is appended only after the checksum input has been copied out, so it
                 // never covers itself.
                 templist.Add(SerialInit.HexToByte(strcrc16));
-                str = "";
                 byte[] SendValue = new byte[] { };
                 foreach (byte[] byarry in templist)
                 {
                     SendValue = SendValue.Concat(byarry).ToArray();
                 }
                 Comport.Write(SendValue,0,SendValue.Length);
-                str = str + SerialInit.ByteToHex(SendValue);
-                Log.WriteInfoLog("Write:" + str);
+                Log.WriteInfoLog("Write:" + SerialInit.ByteToHex(SendValue));
                 bool correctflag=false;
                 // Each ReadByte waits up to 500 ms. If nothing arrives, a TimeoutException leaves
                 // the loop through the catch and the call returns false.
@@ -1073,38 +1070,38 @@ namespace LorviNo
                     {
                         // The third byte is kept in a variable because it picks which of the three
                         // acknowledgements is being received.
-                        int reaDByte = Comport.ReadByte();
-                        if (reaDByte == ACKhead[2])
+                        int readByte = Comport.ReadByte();
+                        if (readByte == ACKhead[2])
                         {
                             if (Comport.ReadByte() == ACKhead[3] && Comport.ReadByte() == ACKhead[4])
                             {
                                 // Only a positive acknowledgement is copied into result[0..4]. A
                                 // reply that follows is then stored from index 5 onward.
-                                for (int i2 = 0; i2 <= 4; i2++)
+                                for (int i = 0; i <= 4; i++)
                                 {
-                                    result[i2] = ACKhead[i2];
+                                    result[i] = ACKhead[i];
                                 }
                                 correctflag = true;
                                 break;
                             }
                         }
-                        else if (reaDByte == ACKhead2[2] && Comport.ReadByte() == ACKhead2[3] && Comport.ReadByte() == ACKhead2[4])
+                        else if (readByte == ACKhead2[2] && Comport.ReadByte() == ACKhead2[3] && Comport.ReadByte() == ACKhead2[4])
                         {
-                            for (int i3 = 0; i3 <= 4; i3++)
+                            for (int i = 0; i <= 4; i++)
                             {
                                 // Error paths fill result[0..4] with the third byte of the matched
                                 // acknowledgement, not the whole acknowledgement.
-                                result[i3] = ACKhead2[2];
+                                result[i] = ACKhead2[2];
                             }
                             error = "命令错误或无法识别数据返回";
                             Log.WriteInfoLog("Received ErrorACK:" + SerialInit.ByteToHex(ACKhead2) + "\r\n" + error);
                             return false;
                         }
-                        else if (reaDByte == ACKhead3[2] && Comport.ReadByte() == ACKhead3[3] && Comport.ReadByte() == ACKhead3[4])
+                        else if (readByte == ACKhead3[2] && Comport.ReadByte() == ACKhead3[3] && Comport.ReadByte() == ACKhead3[4])
                         {
-                            for (int i4 = 0; i4 <= 4; i4++)
+                            for (int i = 0; i <= 4; i++)
                             {
-                                result[i4] = ACKhead3[2];
+                                result[i] = ACKhead3[2];
                             }
                             error = "CRC16校验错误返回";
                             Log.WriteInfoLog("Received ErrorACK:" + SerialInit.ByteToHex(ACKhead3) + "\r\n" + error);
@@ -1151,7 +1148,7 @@ namespace LorviNo
                                 result[6] = (byte)RS232EX_DATA_LENGTH2;
                                 // Polls up to 20 times at 100 ms, about two seconds, for the rest
                                 // of the frame. After that it reads on until the frame is in.
-                                for (int i4 = 0; ((Comport.BytesToRead < RS232EX_DATA_LENGTH2 - 2) && i4 < 20); i4++)
+                                for (int i = 0; ((Comport.BytesToRead < RS232EX_DATA_LENGTH2 - 2) && i < 20); i++)
                                 {
                                     System.Threading.Thread.Sleep(100);
                                 }
@@ -1166,8 +1163,6 @@ namespace LorviNo
                                 // A shorter timeout applies to any reads that follow within this
                                 // call.
                                 Comport.ReadTimeout = 200;
-                                var temp = SerialInit.ByteToHex(result.Skip(8).Take(RS232EX_DATA_LENGTH2 - 2 - 3).ToArray());
-                                var temp2 = Encoding.ASCII.GetString(result.Skip(8).Take(RS232EX_DATA_LENGTH2 - 2 - 3).ToArray());
                                 data = result.Skip(8).Take(RS232EX_DATA_LENGTH2 - 2 - 3).ToArray();
                                 // The log takes 5+length bytes from the start of result, covering
                                 // the five acknowledgement bytes plus the reply frame.
@@ -1188,7 +1183,7 @@ namespace LorviNo
                                 result[7] = (byte)DataLengthX3;
                                 result[8] = (byte)DataLengthX4;
                                 int totalLength = DataLengthX3 * 256 + DataLengthX4;
-                                for (int i4 = 0; ((Comport.BytesToRead < totalLength - 4) && i4 < 20); i4++)
+                                for (int i = 0; ((Comport.BytesToRead < totalLength - 4) && i < 20); i++)
                                 {
                                     System.Threading.Thread.Sleep(100);
                                 }
@@ -1200,8 +1195,6 @@ namespace LorviNo
                                     got += Comport.Read(result, 9 + got, totalLength - 4 - got);
                                 }
                                 Comport.ReadTimeout = 200;
-                                var temp = SerialInit.ByteToHex(result.Skip(10).Take(totalLength - 4 - 3).ToArray());
-                                var temp2 = Encoding.ASCII.GetString(result.Skip(10).Take(totalLength - 4 - 3).ToArray());
                                 data = result.Skip(10).Take(totalLength - 4 - 3).ToArray();
                                 Log.WriteInfoLog("Received:" + SerialInit.ByteToHex(result.Take(5 + totalLength).ToArray()));
                             }

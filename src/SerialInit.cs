@@ -37,7 +37,7 @@ namespace LorviNo
             // Substring run past the end and throw.
             byte[] buffer = new byte[msg.Length / 2];
             for (int i = 0; i < msg.Length; i += 2)
-                buffer[i / 2] = (byte)Convert.ToByte(msg.Substring(i, 2), 16);
+                buffer[i / 2] = Convert.ToByte(msg.Substring(i, 2), 16);
             return buffer;
         }
 
