@@ -40,7 +40,7 @@ namespace LorviNo
                     case "MAC":
                         if (fileNext.Length != 6)
                         {
-                            result = fileNext.FullName.ToString() + "length don't match MAC 6 byte rules";
+                            result = fileNext.FullName + "length don't match MAC 6 byte rules";
                             return false;
                         }
                         break;
@@ -48,7 +48,7 @@ namespace LorviNo
                     case "DID":
                         if (fileNext.Length != 40)
                         {
-                            result = fileNext.FullName.ToString() + "length don't match DID 40 byte rules";
+                            result = fileNext.FullName + "length don't match DID 40 byte rules";
                             return false;
                         }
                         break;
@@ -56,7 +56,7 @@ namespace LorviNo
                     case "ESN":
                         if (fileNext.Length != 140)
                         {
-                            result = fileNext.FullName.ToString() + "length don't match ESN 140 byte rules";
+                            result = fileNext.FullName + "length don't match ESN 140 byte rules";
                             return false;
                         }
                         break;
@@ -64,7 +64,7 @@ namespace LorviNo
                     case "burning key":
                         if (fileNext.Length != 224)
                         {
-                            result = fileNext.FullName.ToString() + "length don't match burning key 224 byte rules";
+                            result = fileNext.FullName + "length don't match burning key 224 byte rules";
                             return false;
                         }
                         break;

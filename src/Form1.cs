@@ -138,7 +138,7 @@ namespace LorviNo
             OrderSubmit.Text = LResource.Waiting;
             // The order is saved even if the later steps fail, so it is restored on the next
             // start.
-            SaveJsonConfig("LastOrder", OrderText.Text.ToString());
+            SaveJsonConfig("LastOrder", OrderText.Text);
             functionSetting1.TVCOM = TVCOM.SelectedItem.ToString();
             functionSetting1.TVBaud = TVBaud.SelectedItem.ToString();
             functionSetting1.ChannelList = ChannelList.SelectedItem.ToString();
@@ -180,12 +180,10 @@ namespace LorviNo
                         // lower.
                         if (this.Right + operation.Size.Width * formlocationmsg.Count > Screen.PrimaryScreen.Bounds.Width)
                         {
-                            Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                             operation.Location = new Point(Right + operation.Size.Width * (formlocationmsg.Count - LocationNum), Top + operation.Size.Height);
                         }
                         else
                         {
-                            Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                             operation.Location = new Point(Right + operation.Size.Width * formlocationmsg.Count, Top);
                         }
                     }
@@ -293,12 +291,10 @@ namespace LorviNo
                                     {
                                         if (this.Right + operation.Size.Width * formlocationmsg.Count > Screen.PrimaryScreen.Bounds.Width)
                                         {
-                                            Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                                             operation.Location = new Point(Right + operation.Size.Width * (formlocationmsg.Count - LocationNum), Top + operation.Size.Height);
                                         }
                                         else
                                         {
-                                            Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                                             operation.Location = new Point(Right + operation.Size.Width * formlocationmsg.Count, Top);
                                         }
                                     }
@@ -431,12 +427,10 @@ namespace LorviNo
                                                 {
                                                     if (this.Right + operation.Size.Width * formlocationmsg.Count > Screen.PrimaryScreen.Bounds.Width)
                                                     {
-                                                        Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                                                         operation.Location = new Point(Right + operation.Size.Width * (formlocationmsg.Count - LocationNum), Top + operation.Size.Height);
                                                     }
                                                     else
                                                     {
-                                                        Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                                                         operation.Location = new Point(Right + operation.Size.Width * formlocationmsg.Count, Top);
                                                     }
                                                 }
@@ -532,12 +526,10 @@ namespace LorviNo
                             {
                                 if (this.Right + operation.Size.Width * formlocationmsg.Count > Screen.PrimaryScreen.Bounds.Width)
                                 {
-                                    Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                                     operation.Location = new Point(Right + operation.Size.Width * (formlocationmsg.Count - LocationNum), Top + operation.Size.Height);
                                 }
                                 else
                                 {
-                                    Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                                     operation.Location = new Point(Right + operation.Size.Width * formlocationmsg.Count, Top);
                                 }
                             }
@@ -679,12 +671,10 @@ namespace LorviNo
                     {
                         if (this.Right + operation.Size.Width * formlocationmsg.Count > Screen.PrimaryScreen.Bounds.Width)
                         {
-                            Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                             operation.Location = new Point(Right + operation.Size.Width * (formlocationmsg.Count - LocationNum), Top + operation.Size.Height);
                         }
                         else
                         {
-                            Point last = ((Dictionary<IntPtr, Point>)formlocationmsg[formlocationmsg.Count - 1]).Last().Value;
                             operation.Location = new Point(Right + operation.Size.Width * formlocationmsg.Count, Top);
                         }
                     }
@@ -1157,7 +1147,7 @@ namespace LorviNo
                 // Only the panel opened first (index 0 of formlocationmsg) may request keys
                 // automatically. Requests from any other panel are ignored. This runs off the UI
                 // thread and reads formlocationmsg without a lock.
-                if ((IntPtr)((Dictionary<IntPtr, Point>)formlocationmsg[0]).First().Key == intPtr && CommonMethod.AutoGetKeyStatus(midList1.host, key, keytype, ErrorDB))
+                if (((Dictionary<IntPtr, Point>)formlocationmsg[0]).First().Key == intPtr && CommonMethod.AutoGetKeyStatus(midList1.host, key, keytype, ErrorDB))
                 {
                     CommonMethod.AutoGetKey(midList1.host, OrderText.Text.Trim(), key, keytype, ErrorDB);
                 }
@@ -1191,7 +1181,7 @@ namespace LorviNo
         {
             if (label.InvokeRequired)
             {
-                this.BeginInvoke(new Action<string>(x => { label.Text = x.ToString(); }), str);
+                this.BeginInvoke(new Action<string>(x => { label.Text = x; }), str);
                 return;
             }
             label.Text = str;

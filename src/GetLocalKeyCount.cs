@@ -59,7 +59,7 @@ namespace LorviNo
                                 string sFlag;
                                 string sInfo;
                                 string strTemp;
-                                Boolean boTemp = Xmlconfig.KeyCountXml(result.Html.ToString(), "response", "count", out sFlag, out sInfo, out strTemp);
+                                Boolean boTemp = Xmlconfig.KeyCountXml(result.Html, "response", "count", out sFlag, out sInfo, out strTemp);
                                 if (boTemp)
                                 {
                                     // Thousands separators are removed before parsing, so "1,250"
@@ -153,7 +153,7 @@ namespace LorviNo
                                 string sFlag;
                                 string sInfo;
                                 string strTemp;
-                                Boolean boTemp = Xmlconfig.KeyCountXml(result.Html.ToString(), "response", "count", out sFlag, out sInfo, out strTemp);
+                                Boolean boTemp = Xmlconfig.KeyCountXml(result.Html, "response", "count", out sFlag, out sInfo, out strTemp);
                                 if (boTemp)
                                 {
                                     num = Convert.ToInt32(strTemp.Replace(",", ""));
@@ -458,7 +458,7 @@ namespace LorviNo
                                 // DeleteLocalKeys or UnlockLocalKeys disposes it; another station
                                 // reading the same folder skips it through the catch below and
                                 // takes the next file.
-                                fskey = new FileStream(thefile.FullName.ToString(), FileMode.Open, FileAccess.ReadWrite, FileShare.None);
+                                fskey = new FileStream(thefile.FullName, FileMode.Open, FileAccess.ReadWrite, FileShare.None);
                                 brkey = new StreamReader(fskey);
                                 // A filesize of -1 accepts a file of any length; any other value
                                 // must match the file length in bytes exactly.
@@ -564,7 +564,7 @@ namespace LorviNo
                                 // file stays locked until DeleteLocalKeys or UnlockLocalKeys
                                 // disposes it; a file another process holds throws here and the
                                 // loop moves on to the next file.
-                                fskey = new FileStream(thefile.FullName.ToString(), FileMode.Open, FileAccess.Read, FileShare.None);
+                                fskey = new FileStream(thefile.FullName, FileMode.Open, FileAccess.Read, FileShare.None);
                                 brkey = new BinaryReader(fskey);
 
                                 if ((fskey.Length == filesize) || (filesize == -1))

@@ -571,7 +571,7 @@ namespace LorviNo
                 }
             }
             this.SNText.Text = "";
-            this.SNTextFocus = new Thread(new ThreadStart(this.TextBoxFocus));
+            this.SNTextFocus = new Thread(this.TextBoxFocus);
             this.SNTextFocus.Start();
             this.SNText.Focus();
         }

@@ -794,8 +794,6 @@ namespace LorviNo
             WriteCiplus.Checked = WriteCiplus.Checked && m_writeci.Text != LResource.Skip;
             WriteAttestation.Checked = WriteAttestation.Checked && m_writeattestation.Text != LResource.Skip;
             WriteMGK.Checked = WriteMGK.Checked && m_writeMGK.Text != LResource.Skip;
-            int result;
-            result = 1;
             // The timer is started before the server counts are refreshed. Anything it does
             // overlaps that refresh and the write thread.
             timer1.Start();
@@ -807,11 +805,6 @@ namespace LorviNo
             // the Set... helpers rather than direct control access.
             WritekeyThread = new Thread(Writekey);
             WritekeyThread.Start();
-
-            if (result == 0)
-            {
-                SNText.Enabled = true;
-            }
         }
 
 

@@ -113,7 +113,7 @@ namespace LorviNo
                             this.timer1.Start();
                             // A new Thread is a foreground thread by default, so closing the form
                             // does not end the process until Writekey returns.
-                            Thread dk = new Thread(new ThreadStart(Writekey));
+                            Thread dk = new Thread(Writekey);
                             dk.Start();
                         }
                         else
@@ -144,16 +144,16 @@ namespace LorviNo
                             // The stored record is JSON keyed by lower-case names. Note that
                             // "cikey" maps to CI_plus.
                             JObject keydata = JObject.Parse(KeyInfodata);
-                            keyInfo.DID = Extensions.Value<string>(keydata["did"]);
-                            keyInfo.Mac = Extensions.Value<string>(keydata["mac"]);
-                            keyInfo.HDCP = Extensions.Value<string>(keydata["hdcp"]);
-                            keyInfo.HDCP22 = Extensions.Value<string>(keydata["hdcp22"]);
-                            keyInfo.WiDi = Extensions.Value<string>(keydata["widi"]);
-                            keyInfo.Widevine = Extensions.Value<string>(keydata["widevine"]);
-                            keyInfo.ESN = Extensions.Value<string>(keydata["esn"]);
-                            keyInfo.CI_plus = Extensions.Value<string>(keydata["cikey"]);
-                            keyInfo.MGK = Extensions.Value<string>(keydata["mgk"]);
-                            keyInfo.Attestation = Extensions.Value<string>(keydata["attestation"]);
+                            keyInfo.DID = keydata["did"].Value<string>();
+                            keyInfo.Mac = keydata["mac"].Value<string>();
+                            keyInfo.HDCP = keydata["hdcp"].Value<string>();
+                            keyInfo.HDCP22 = keydata["hdcp22"].Value<string>();
+                            keyInfo.WiDi = keydata["widi"].Value<string>();
+                            keyInfo.Widevine = keydata["widevine"].Value<string>();
+                            keyInfo.ESN = keydata["esn"].Value<string>();
+                            keyInfo.CI_plus = keydata["cikey"].Value<string>();
+                            keyInfo.MGK = keydata["mgk"].Value<string>();
+                            keyInfo.Attestation = keydata["attestation"].Value<string>();
                             // A key is ticked for writing only when the record holds a non-empty
                             // value for it and its status label does not read Skip. Each ticked
                             // key is also logged.
@@ -208,7 +208,7 @@ namespace LorviNo
                                 Log.WriteGetKeyLog("\r\nLocal DB Attestation=" + keyInfo.Attestation);
                             }
                             this.timer1.Start();
-                            Thread dl = new Thread(new ThreadStart(Writekey));
+                            Thread dl = new Thread(Writekey);
                             dl.Start();
                         }
                         else
@@ -237,16 +237,16 @@ namespace LorviNo
                         else if (KeyInfodata.Length > 0)
                         {                            
                             JObject keydata = JObject.Parse(KeyInfodata);
-                            keyInfo.DID = Extensions.Value<string>(keydata["did"]);
-                            keyInfo.Mac = Extensions.Value<string>(keydata["mac"]);
-                            keyInfo.HDCP = Extensions.Value<string>(keydata["hdcp"]);
-                            keyInfo.HDCP22 = Extensions.Value<string>(keydata["hdcp22"]);
-                            keyInfo.WiDi = Extensions.Value<string>(keydata["widi"]);
-                            keyInfo.Widevine = Extensions.Value<string>(keydata["widevine"]);
-                            keyInfo.ESN = Extensions.Value<string>(keydata["esn"]);
-                            keyInfo.CI_plus = Extensions.Value<string>(keydata["cikey"]);
-                            keyInfo.MGK = Extensions.Value<string>(keydata["mgk"]);
-                            keyInfo.Attestation = Extensions.Value<string>(keydata["attestation"]);
+                            keyInfo.DID = keydata["did"].Value<string>();
+                            keyInfo.Mac = keydata["mac"].Value<string>();
+                            keyInfo.HDCP = keydata["hdcp"].Value<string>();
+                            keyInfo.HDCP22 = keydata["hdcp22"].Value<string>();
+                            keyInfo.WiDi = keydata["widi"].Value<string>();
+                            keyInfo.Widevine = keydata["widevine"].Value<string>();
+                            keyInfo.ESN = keydata["esn"].Value<string>();
+                            keyInfo.CI_plus = keydata["cikey"].Value<string>();
+                            keyInfo.MGK = keydata["mgk"].Value<string>();
+                            keyInfo.Attestation = keydata["attestation"].Value<string>();
                             this.WriteDID.Checked = (keyInfo.DID.Length > 0 && this.m_writedid.Text != LResource.Skip);
                             if (this.WriteDID.Checked)
                             {
@@ -301,7 +301,7 @@ namespace LorviNo
                             // database (true) or will come from online mode (false).
                             GetDBkeys = true;
                             this.timer1.Start();
-                            Thread dm = new Thread(new ThreadStart(Writekey));
+                            Thread dm = new Thread(Writekey);
                             dm.Start();
                         }
                         else
@@ -404,7 +404,7 @@ namespace LorviNo
             {
                 this.BeginInvoke(new Action<string>(x =>
                 {
-                    label.Text = x.ToString();
+                    label.Text = x;
                 }), str);
                 label.BeginInvoke(new Action(() =>
                 {
@@ -474,7 +474,7 @@ namespace LorviNo
                 // separately, and neither has run when this method returns.
                 this.BeginInvoke(new Action<string>(x =>
                 {
-                    label.Text = x.ToString();
+                    label.Text = x;
                 }), str);
                 switch (status)
                 {
