@@ -26,11 +26,11 @@ namespace LorviNo
         /// </summary>
         public void Writekey()
         {//写Key 函数          
-            ArrayList hexName = new ArrayList();
-            ArrayList hexReader = new ArrayList();
-            ArrayList dbstring = new ArrayList();
+            ArrayList keyFileNames = new ArrayList();
+            ArrayList keyStreams = new ArrayList();
+            ArrayList keyReaders = new ArrayList();
             // This delay value is passed to every serial command in the run.
-            int Number = FunctionSettingNow.SerailDelay;
+            int serialDelay = FunctionSettingNow.SerailDelay;
             SXLibrary.Log.WriteInfoLog(SN + "   start testing");
             bool bResult = false;
             string reportstring = "";
@@ -72,7 +72,7 @@ namespace LorviNo
                 {
                     SXLibrary.Log.WriteInfoLog("Retry enter factory " + packSend.ToString() + " ...");
                 }
-                if (SerialCMD.EnterFactory(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                if (SerialCMD.EnterFactory(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                 {
                     entered = true;
                     break;
@@ -117,16 +117,16 @@ namespace LorviNo
                         {
                             keyInfo.DID = DIDvalue;
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal DeviceID=" + keyInfo.DID);
-                            // hexName, hexReader and dbstring are parallel lists: entry i of each
-                            // belongs to the same reserved local key. A key is added only when
-                            // both the file and the reader came back, so all three lists always
-                            // keep the same length. DeleteLocalKeys and UnlockLocalKeys get the
-                            // three lists together.
+                            // keyFileNames, keyStreams and keyReaders are parallel lists: entry
+                            // i of each belongs to the same reserved local key. A key is added
+                            // only when both the file and the reader came back, so all three
+                            // lists always keep the same length. DeleteLocalKeys and
+                            // UnlockLocalKeys get the three lists together.
                             if (tempfile != null && tempreader != null)
                             {
-                                hexName.Add(DIDguid);
-                                hexReader.Add(tempfile);
-                                dbstring.Add(tempreader);
+                                keyFileNames.Add(DIDguid);
+                                keyStreams.Add(tempfile);
+                                keyReaders.Add(tempreader);
                             }
 
                         }
@@ -151,9 +151,9 @@ namespace LorviNo
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal Mac=" + keyInfo.Mac);
                             if (tempfile1 != null && tempreader1 != null)
                             {
-                                hexName.Add(MACguid);
-                                hexReader.Add(tempfile1);
-                                dbstring.Add(tempreader1);
+                                keyFileNames.Add(MACguid);
+                                keyStreams.Add(tempfile1);
+                                keyReaders.Add(tempreader1);
                             }
                         }
                         else
@@ -174,9 +174,9 @@ namespace LorviNo
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal HDCP=" + keyInfo.HDCP);
                             if (tempfile != null && tempreader != null)
                             {
-                                hexName.Add(HDCPguid);
-                                hexReader.Add(tempfile);
-                                dbstring.Add(tempreader);
+                                keyFileNames.Add(HDCPguid);
+                                keyStreams.Add(tempfile);
+                                keyReaders.Add(tempreader);
                             }
                         }
                         else
@@ -197,9 +197,9 @@ namespace LorviNo
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal HDCP22=" + keyInfo.HDCP22);
                             if (tempfile != null && tempreader != null)
                             {
-                                hexName.Add(HDCP22guid);
-                                hexReader.Add(tempfile);
-                                dbstring.Add(tempreader);
+                                keyFileNames.Add(HDCP22guid);
+                                keyStreams.Add(tempfile);
+                                keyReaders.Add(tempreader);
                             }
                         }
                         else
@@ -220,9 +220,9 @@ namespace LorviNo
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal ESN=" + keyInfo.ESN);
                             if (tempfile != null && tempreader != null)
                             {
-                                hexName.Add(ESNguid);
-                                hexReader.Add(tempfile);
-                                dbstring.Add(tempreader);
+                                keyFileNames.Add(ESNguid);
+                                keyStreams.Add(tempfile);
+                                keyReaders.Add(tempreader);
                             }
                         }
                         else
@@ -243,9 +243,9 @@ namespace LorviNo
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal MGK=" + keyInfo.MGK);
                             if (tempfile != null && tempreader != null)
                             {
-                                hexName.Add(MGKguid);
-                                hexReader.Add(tempfile);
-                                dbstring.Add(tempreader);
+                                keyFileNames.Add(MGKguid);
+                                keyStreams.Add(tempfile);
+                                keyReaders.Add(tempreader);
                             }
                         }
                         else
@@ -266,9 +266,9 @@ namespace LorviNo
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal WiDi=" + keyInfo.WiDi);
                             if (tempfile != null && tempreader != null)
                             {
-                                hexName.Add(WiDiguid);
-                                hexReader.Add(tempfile);
-                                dbstring.Add(tempreader);
+                                keyFileNames.Add(WiDiguid);
+                                keyStreams.Add(tempfile);
+                                keyReaders.Add(tempreader);
                             }
                         }
                         else
@@ -289,9 +289,9 @@ namespace LorviNo
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal Widevine=" + keyInfo.Widevine);
                             if (tempfile != null && tempreader != null)
                             {
-                                hexName.Add(Widevineguid);
-                                hexReader.Add(tempfile);
-                                dbstring.Add(tempreader);
+                                keyFileNames.Add(Widevineguid);
+                                keyStreams.Add(tempfile);
+                                keyReaders.Add(tempreader);
                             }
                         }
                         else
@@ -312,9 +312,9 @@ namespace LorviNo
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal CI_plus=" + keyInfo.CI_plus);
                             if (tempfile != null && tempreader != null)
                             {
-                                hexName.Add(CImodelguid);
-                                hexReader.Add(tempfile);
-                                dbstring.Add(tempreader);
+                                keyFileNames.Add(CImodelguid);
+                                keyStreams.Add(tempfile);
+                                keyReaders.Add(tempreader);
                             }
                         }
                         else
@@ -335,9 +335,9 @@ namespace LorviNo
                             SXLibrary.Log.WriteGetKeyLog("\r\nLocal attestation=" + keyInfo.Attestation);
                             if (tempfile != null && tempreader != null)
                             {
-                                hexName.Add(Attestationguid);
-                                hexReader.Add(tempfile);
-                                dbstring.Add(tempreader);
+                                keyFileNames.Add(Attestationguid);
+                                keyStreams.Add(tempfile);
+                                keyReaders.Add(tempreader);
                             }
                         }
                         else
@@ -529,7 +529,7 @@ namespace LorviNo
                 {
                     //调用函数，读取软件版本
                     SXLibrary.Log.WriteInfoLog("Check software version...\r\n");
-                    if (SerialCMD.GetSoftVersion(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.GetSoftVersion(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         string software_version = Encoding.ASCII.GetString(recBuffer);
                         if (software_version != SVText.Text)
@@ -580,14 +580,14 @@ namespace LorviNo
                     // converted from hex text.
                     byte[] deviceidbyte = Encoding.ASCII.GetBytes(keyInfo.DID);
                     SXLibrary.Log.WriteInfoLog("Write DID...");
-                    if (SerialCMD.SetDeviceID(TVPort, deviceidbyte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetDeviceID(TVPort, deviceidbyte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writedid);
                         reportstring += "deviceid=" + keyInfo.DID + "&";
                         SXLibrary.Log.WriteInfoLog("Check DID...");
                         // When the check option is off, the else branch still runs, so the check
                         // indicator shows success.
-                        if (writeCheckNow.DIDCheckcheck && !SerialCMD.CheckDeviceId(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.DIDCheckcheck && !SerialCMD.CheckDeviceId(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkdid);
                             SXLibrary.Log.WriteErrorLog(SN + "   check DID fail");
@@ -601,7 +601,7 @@ namespace LorviNo
                         SXLibrary.Log.WriteInfoLog("Read DID...");
                         // A readback is compared only when read checking is enabled. When it is
                         // disabled, neither branch runs and the read indicator is left unchanged.
-                        if (readCheckNow.DIDReadcheck && !SerialCMD.GetDeviceId(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.DIDReadcheck && !SerialCMD.GetDeviceId(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readdid);
                             SXLibrary.Log.WriteErrorLog(SN + "   read DID fail");
@@ -648,12 +648,12 @@ namespace LorviNo
                     // The bytes written and later compared are the dash-free form.
                     byte[] macResultbyte = SerialInit.HexToByte(macResult);
                     SXLibrary.Log.WriteInfoLog("Write Mac...");
-                    if (SerialCMD.SetMAC(TVPort, macResultbyte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetMAC(TVPort, macResultbyte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writemac);
                         reportstring += "mac=" + keyInfo.Mac + "&";
                         SXLibrary.Log.WriteInfoLog("Check Mac...");
-                        if (writeCheckNow.MacCheckcheck && !SerialCMD.CheckMAC(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.MacCheckcheck && !SerialCMD.CheckMAC(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkmac);
                             SXLibrary.Log.WriteErrorLog(SN + "   check Mac fail");
@@ -665,7 +665,7 @@ namespace LorviNo
                             SetsuccessStatus(m_checkmac);
                         }
                         SXLibrary.Log.WriteInfoLog("Read Mac...");
-                        if (readCheckNow.MacReadcheck && !SerialCMD.GetMAC(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.MacReadcheck && !SerialCMD.GetMAC(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readmac);
                             SXLibrary.Log.WriteErrorLog(SN + "   read Mac fail");
@@ -705,12 +705,12 @@ namespace LorviNo
                     }
                     byte[] hdcpKeyByte = SerialInit.HexToByte(keyInfo.HDCP);
                     SXLibrary.Log.WriteInfoLog("Write HDCP...");
-                    if (SerialCMD.SetHDCPKey(TVPort, hdcpKeyByte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetHDCPKey(TVPort, hdcpKeyByte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writehdcp);
                         reportstring += "hdcpkey=" + keyInfo.HDCP + "&";
                         SXLibrary.Log.WriteInfoLog("Check HDCP...");
-                        if (writeCheckNow.HDCPCheckcheck && !SerialCMD.CheckHDCP(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.HDCPCheckcheck && !SerialCMD.CheckHDCP(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkhdcp);
                             SXLibrary.Log.WriteErrorLog(SN + "   check HDCP fail");
@@ -722,7 +722,7 @@ namespace LorviNo
                             SetsuccessStatus(m_checkhdcp);
                         }
                         SXLibrary.Log.WriteInfoLog("Read HDCP...");
-                        if (readCheckNow.HDCPReadcheck && !SerialCMD.GetHDCPKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.HDCPReadcheck && !SerialCMD.GetHDCPKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readhdcp);
                             SXLibrary.Log.WriteErrorLog(SN + "   read HDCP fail");
@@ -762,12 +762,12 @@ namespace LorviNo
                     }
                     byte[] hdcpKeyByte = SerialInit.HexToByte(keyInfo.HDCP22);
                     SXLibrary.Log.WriteInfoLog("Write HDCP22...");
-                    if (SerialCMD.SetHDCPKey22(TVPort, hdcpKeyByte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetHDCPKey22(TVPort, hdcpKeyByte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writehdcp22);
                         reportstring += "hdcpkey2=" + keyInfo.HDCP22 + "&";
                         SXLibrary.Log.WriteInfoLog("Check HDCP22...");
-                        if (writeCheckNow.HDCP22Checkcheck && !SerialCMD.CheckHDCP22(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.HDCP22Checkcheck && !SerialCMD.CheckHDCP22(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkhdcp22);
                             SXLibrary.Log.WriteErrorLog(SN + "   check HDCP22 fail");
@@ -779,7 +779,7 @@ namespace LorviNo
                             SetsuccessStatus(m_checkhdcp22);
                         }
                         SXLibrary.Log.WriteInfoLog("Read HDCP22...");
-                        if (readCheckNow.HDCP22Readcheck && !SerialCMD.GetHDCPKey22(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.HDCP22Readcheck && !SerialCMD.GetHDCPKey22(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readhdcp22);
                             SXLibrary.Log.WriteErrorLog(SN + "   read HDCP22 fail");
@@ -819,12 +819,12 @@ namespace LorviNo
                     }
                     byte[] esnbyte = SerialInit.HexToByte(keyInfo.ESN);
                     SXLibrary.Log.WriteInfoLog("Write ESN...");
-                    if (SerialCMD.SetNetflixESN(TVPort, esnbyte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetNetflixESN(TVPort, esnbyte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writeesn);
                         reportstring += "netfilxesn=" + keyInfo.ESN + "&";
                         SXLibrary.Log.WriteInfoLog("Check ESN...");
-                        if (writeCheckNow.ESNCheckcheck && !SerialCMD.CheckNetflixESN(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.ESNCheckcheck && !SerialCMD.CheckNetflixESN(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkesn);
                             SXLibrary.Log.WriteErrorLog(SN + "   check ESN fail");
@@ -836,7 +836,7 @@ namespace LorviNo
                             SetsuccessStatus(m_checkesn);
                         }
                         SXLibrary.Log.WriteInfoLog("Read ESN...");
-                        if (readCheckNow.ESNReadcheck && !SerialCMD.GetNetflixESN(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.ESNReadcheck && !SerialCMD.GetNetflixESN(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readesn);
                             SXLibrary.Log.WriteErrorLog(SN + "   read ESN fail");
@@ -876,12 +876,12 @@ namespace LorviNo
                     }
                     byte[] widibyte = SerialInit.HexToByte(keyInfo.WiDi);
                     SXLibrary.Log.WriteInfoLog("Write WiDi...");
-                    if (SerialCMD.SetWidi(TVPort, widibyte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetWidi(TVPort, widibyte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writewidi);
                         reportstring += "widi=" + keyInfo.WiDi + "&";
                         SXLibrary.Log.WriteInfoLog("Check WiDi...");
-                        if (writeCheckNow.WiDiCheckcheck && !SerialCMD.CheckWidi(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.WiDiCheckcheck && !SerialCMD.CheckWidi(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkwidi);
                             SXLibrary.Log.WriteErrorLog(SN + "   check WiDi fail");
@@ -893,7 +893,7 @@ namespace LorviNo
                             SetsuccessStatus(m_checkwidi);
                         }
                         SXLibrary.Log.WriteInfoLog("Read WiDi...");
-                        if (readCheckNow.WiDiReadcheck && !SerialCMD.GetWidi(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.WiDiReadcheck && !SerialCMD.GetWidi(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readwidi);
                             SXLibrary.Log.WriteErrorLog(SN + "   read WiDi fail");
@@ -933,12 +933,12 @@ namespace LorviNo
                     }
                     byte[] widevinebyte = SerialInit.HexToByte(keyInfo.Widevine);
                     SXLibrary.Log.WriteInfoLog("Write Widevine...");
-                    if (SerialCMD.SetWidevine(TVPort, widevinebyte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetWidevine(TVPort, widevinebyte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writewidevine);
                         reportstring += "widevine=" + keyInfo.Widevine + "&";
                         SXLibrary.Log.WriteInfoLog("Check Widevine...");
-                        if (writeCheckNow.WidevineCheckcheck && !SerialCMD.CheckWidevine(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.WidevineCheckcheck && !SerialCMD.CheckWidevine(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkwidevine);
                             SXLibrary.Log.WriteErrorLog(SN + "   check Widevine fail");
@@ -950,7 +950,7 @@ namespace LorviNo
                             SetsuccessStatus(m_checkwidevine);
                         }
                         SXLibrary.Log.WriteInfoLog("Read Widevine...");
-                        if (readCheckNow.WidevineReadcheck && !SerialCMD.GetWidevine(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.WidevineReadcheck && !SerialCMD.GetWidevine(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readwidevine);
                             SXLibrary.Log.WriteErrorLog(SN + "   read Widevine fail");
@@ -990,12 +990,12 @@ namespace LorviNo
                     }
                     byte[] cibyte = SerialInit.HexToByte(keyInfo.CI_plus);
                     SXLibrary.Log.WriteInfoLog("Write CI plus...");
-                    if (SerialCMD.SetCiKey(TVPort, cibyte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetCiKey(TVPort, cibyte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writeci);
                         reportstring += "cikey=" + keyInfo.CI_plus + "&";
                         SXLibrary.Log.WriteInfoLog("Check CI plus...");
-                        if (writeCheckNow.CI_plusCheckcheck && !SerialCMD.CheckCikey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.CI_plusCheckcheck && !SerialCMD.CheckCikey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkci);
                             SXLibrary.Log.WriteErrorLog(SN + "   check CI plus fail");
@@ -1007,7 +1007,7 @@ namespace LorviNo
                             SetsuccessStatus(m_checkci);
                         }
                         SXLibrary.Log.WriteInfoLog("Read CI plus...");
-                        if (readCheckNow.CI_plusReadcheck && !SerialCMD.GetCiKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.CI_plusReadcheck && !SerialCMD.GetCiKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readci);
                             SXLibrary.Log.WriteErrorLog(SN + "   read CI plus fail");
@@ -1047,14 +1047,14 @@ namespace LorviNo
                     }
                     byte[] Attestationkey = SerialInit.HexToByte(keyInfo.Attestation);
                     SXLibrary.Log.WriteInfoLog("Write Attestation key...");
-                    if (SerialCMD.SetAttestationKey(TVPort, Attestationkey, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetAttestationKey(TVPort, Attestationkey, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writeattestation);
                         // Only the MD5 string goes into the report; the key bytes are not
                         // reported.
                         reportstring += "attestationmd5=" + keyInfo.AttestationMD5 + "&";
                         SXLibrary.Log.WriteInfoLog("Check Attestation key...");
-                        if (writeCheckNow.AttestationCheckcheck && !SerialCMD.CheckAttestationKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.AttestationCheckcheck && !SerialCMD.CheckAttestationKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkattestation);
                             SXLibrary.Log.WriteErrorLog(SN + "   check Attestation key fail");
@@ -1066,7 +1066,7 @@ namespace LorviNo
                             SetsuccessStatus(m_checkattestation);
                         }
                         SXLibrary.Log.WriteInfoLog("Read Attestation key...");
-                        if (readCheckNow.AttestationReadcheck && !SerialCMD.GetAttestationKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.AttestationReadcheck && !SerialCMD.GetAttestationKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readattestation);
                             SXLibrary.Log.WriteErrorLog(SN + "   read Attestation key fail");
@@ -1106,12 +1106,12 @@ namespace LorviNo
                     }
                     byte[] mgkbyte = SerialInit.HexToByte(keyInfo.MGK);
                     SXLibrary.Log.WriteInfoLog("Write MGK...");
-                    if (SerialCMD.SetMGKKey(TVPort, mgkbyte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetMGKKey(TVPort, mgkbyte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SetsuccessStatus(m_writeMGK);
                         reportstring += "mgk=" + keyInfo.MGK + "&";
                         SXLibrary.Log.WriteInfoLog("Check MGK...");
-                        if (writeCheckNow.MGKCheckcheck && !SerialCMD.CheckMGKkey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (writeCheckNow.MGKCheckcheck && !SerialCMD.CheckMGKkey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_checkMGK);
                             SXLibrary.Log.WriteErrorLog(SN + "   check MGK fail");
@@ -1123,7 +1123,7 @@ namespace LorviNo
                             SetsuccessStatus(m_checkMGK);
                         }
                         SXLibrary.Log.WriteInfoLog("Read MGK...");
-                        if (readCheckNow.MGKReadcheck && !SerialCMD.GetMGKKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (readCheckNow.MGKReadcheck && !SerialCMD.GetMGKKey(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SetfailStatus(m_readMGK);
                             SXLibrary.Log.WriteErrorLog(SN + "   read MGK fail");
@@ -1157,7 +1157,7 @@ namespace LorviNo
                 if (FunctionSettingNow.WriteChannel)
                 {
                     SXLibrary.Log.WriteInfoLog("setting channel...");
-                    if (SerialCMD.SetChannel(TVPort, FunctionSettingNow.ChannelCode, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetChannel(TVPort, FunctionSettingNow.ChannelCode, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SXLibrary.Log.WriteInfoLog(SN + "  set channel success");
                         SetcolorStatus(ChannelText, Color.FromArgb(128, 255, 128));
@@ -1175,12 +1175,12 @@ namespace LorviNo
                 if (FunctionSettingNow.WriteOSD)
                 {
                     SXLibrary.Log.WriteInfoLog("setting OSD language...");
-                    if (SerialCMD.SetOSDLanguage(TVPort, FunctionSettingNow.OSDLCode, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetOSDLanguage(TVPort, FunctionSettingNow.OSDLCode, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         if (readCheckNow.OSDReadcheck)
                         {
                             SXLibrary.Log.WriteInfoLog("getting OSD language...");
-                            if (SerialCMD.GetOSDLanguage(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.GetOSDLanguage(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 // The readback is compared with the configured code bytes
                                 // themselves, not with any decoded text.
@@ -1218,12 +1218,12 @@ namespace LorviNo
                 if (FunctionSettingNow.WriteSHOP)
                 {
                     SXLibrary.Log.WriteInfoLog("setting SHOP language...");
-                    if (SerialCMD.SetShopLanguage(TVPort, FunctionSettingNow.ShopLCode, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetShopLanguage(TVPort, FunctionSettingNow.ShopLCode, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         if (readCheckNow.SHOPReadcheck)
                         {
                             SXLibrary.Log.WriteInfoLog("getting SHOP language...");
-                            if (SerialCMD.GetShopLanguage(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.GetShopLanguage(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 if (SerialInit.BytesCompare_Base64(recBuffer, FunctionSettingNow.ShopLCode))
                                 {
@@ -1274,7 +1274,7 @@ namespace LorviNo
                         // method does not catch it.
                         byte[] Result = CommonMethod.InttoBytelist(Convert.ToInt32(ProjectIDText.Text));
                         SXLibrary.Log.WriteInfoLog("Set projectID...");
-                        if (SerialCMD.SetProjectId(TVPort, Result, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.SetProjectId(TVPort, Result, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             if (ProjectIDNote.Text != LResource.SkipReadCheck)
                             {
@@ -1285,7 +1285,7 @@ namespace LorviNo
                                 {
                                     System.Threading.Thread.Sleep(writeDoneNow.PIDWriteDelay);
                                 }
-                                if (SerialCMD.GetProjectID(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                                if (SerialCMD.GetProjectID(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                                 {
                                     // The comparison is made on the decimal string, so the text
                                     // box must hold the number without leading zeros or signs to
@@ -1328,29 +1328,29 @@ namespace LorviNo
                     {
                         // Without Covering, the board's own ID is read first and written only if
                         // the operator agrees.
-                        if (SerialCMD.GetProjectID(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.GetProjectID(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             int mainboardProjectId = CommonMethod.BytelisttoInt(recBuffer);
                             if (mainboardProjectId.ToString() != ProjectIDText.Text)
                             {
                                 MessageBoxButtons messButton = MessageBoxButtons.YesNoCancel;
-                                DialogResult messresultult = MessageBox.Show(LResource.MainboardPID + mainboardProjectId.ToString() + LResource.DifferentFromSetting + "\r\n" + LResource.CoveringPID, LResource.Error, messButton);
+                                DialogResult messResult = MessageBox.Show(LResource.MainboardPID + mainboardProjectId.ToString() + LResource.DifferentFromSetting + "\r\n" + LResource.CoveringPID, LResource.Error, messButton);
                                 // Yes overwrites the board and sets the label to Covering, so
                                 // later boards are written without asking. No sets SkipCovering,
                                 // so later boards skip the project ID step entirely. Cancel fails
                                 // this board and shows the board's own value in the label.
-                                if (messresultult == DialogResult.Yes)
+                                if (messResult == DialogResult.Yes)
                                 {
                                     SetspecificText(ProjectIDNote, LResource.Covering, Color.FromArgb(128, 255, 128));
                                     byte[] Result = CommonMethod.InttoBytelist(Convert.ToInt32(ProjectIDText.Text));
-                                    if (SerialCMD.SetProjectId(TVPort, Result, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                                    if (SerialCMD.SetProjectId(TVPort, Result, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                                     {
                                         if (writeDoneNow.PIDWriteDelay > 0)
                                         {
                                             System.Threading.Thread.Sleep(writeDoneNow.PIDWriteDelay);
                                         }
                                         SXLibrary.Log.WriteInfoLog("Check projectID...");
-                                        if (SerialCMD.GetProjectID(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                                        if (SerialCMD.GetProjectID(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                                         {
                                             int writtenProjectId = CommonMethod.BytelisttoInt(recBuffer);
                                             if (writtenProjectId.ToString() != ProjectIDText.Text)
@@ -1381,7 +1381,7 @@ namespace LorviNo
                                         goto Done;
                                     }
                                 }
-                                else if (messresultult == DialogResult.No)
+                                else if (messResult == DialogResult.No)
                                 {
                                     SetspecificText(ProjectIDNote, LResource.SkipCovering, Color.Yellow);
                                     SetcolorStatus(ProjectIDText, Color.Yellow);
@@ -1410,7 +1410,7 @@ namespace LorviNo
                 if (ClientTypeNote.Text != LResource.SkipChecking)
                 {
                     SXLibrary.Log.WriteInfoLog("Read ClientType...");
-                    if (SerialCMD.GetClientType(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.GetClientType(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         string Clienttype1 = Encoding.ASCII.GetString(recBuffer);
                         if (Clienttype1 != ClientTypeText.Text)
@@ -1447,7 +1447,7 @@ namespace LorviNo
                 if (FunctionSettingNow.WBInit)
                 {
                     SXLibrary.Log.WriteInfoLog("WhiteBalance init...");
-                    if (!SerialCMD.WBInit(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (!SerialCMD.WBInit(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SXLibrary.Log.WriteErrorLog(SN + "   WhiteBalance ini fail");
                         MessageBox.Show(LResource.WBInitError);
@@ -1459,13 +1459,13 @@ namespace LorviNo
                 if (FunctionSettingNow.WriteWB)
                 {
                     SXLibrary.Log.WriteInfoLog("Set normal RGB...");
-                    if (SerialCMD.SetWBNormal(TVPort, FunctionSettingNow.NormalRGB, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetWBNormal(TVPort, FunctionSettingNow.NormalRGB, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SXLibrary.Log.WriteInfoLog("Set cool RGB...");
-                        if (SerialCMD.SetWBCool(TVPort, FunctionSettingNow.CoolRGB, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.SetWBCool(TVPort, FunctionSettingNow.CoolRGB, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SXLibrary.Log.WriteInfoLog("Set warm RGB...");
-                            if (SerialCMD.SetWBWarm(TVPort, FunctionSettingNow.WarmRGB, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.SetWBWarm(TVPort, FunctionSettingNow.WarmRGB, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 SetcolorStatus(WBPathText, Color.FromArgb(128, 255, 128));
                             }
@@ -1503,13 +1503,13 @@ namespace LorviNo
                     // the run, so later fields stay unwritten.
                     string brandwrite = midListNow.rokuCustomer.brand;
                     SXLibrary.Log.WriteInfoLog("Write Roku brand...");
-                    if (SerialCMD.SetROKUBrand(TVPort, Encoding.ASCII.GetBytes(brandwrite), out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetROKUBrand(TVPort, Encoding.ASCII.GetBytes(brandwrite), out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SXLibrary.Log.WriteInfoLog("Check Roku brand...");
-                        if (SerialCMD.CheckROKUBrand(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.CheckROKUBrand(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SXLibrary.Log.WriteInfoLog("Read Roku brand...");
-                            if (SerialCMD.GetROKUBrand(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.GetROKUBrand(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 if (SerialInit.BytesCompare_Base64(recBuffer, Encoding.ASCII.GetBytes(brandwrite)))
                                 {
@@ -1540,13 +1540,13 @@ namespace LorviNo
                     }
                     string modelwrite = midListNow.rokuCustomer.oemmodel;
                     SXLibrary.Log.WriteInfoLog("Write Roku model...");
-                    if (SerialCMD.SetModelName(TVPort, Encoding.ASCII.GetBytes(modelwrite), out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetModelName(TVPort, Encoding.ASCII.GetBytes(modelwrite), out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SXLibrary.Log.WriteInfoLog("Check Roku model...");
-                        if (SerialCMD.CheckModelName(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.CheckModelName(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SXLibrary.Log.WriteInfoLog("Read Roku model...");
-                            if (SerialCMD.GetModelName(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.GetModelName(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 if (SerialInit.BytesCompare_Base64(recBuffer, Encoding.ASCII.GetBytes(modelwrite)))
                                 {
@@ -1582,13 +1582,13 @@ namespace LorviNo
                     string[] datelist = date.Split('-');
                     byte[] datewirte = new byte[3] { Convert.ToByte(datelist[0]), Convert.ToByte(datelist[1]), Convert.ToByte(datelist[2]) };
                     SXLibrary.Log.WriteInfoLog("Write Roku production date...");
-                    if (SerialCMD.SetROKUProductionDate(TVPort, datewirte, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetROKUProductionDate(TVPort, datewirte, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SXLibrary.Log.WriteInfoLog("Check Roku production date...");
-                        if (SerialCMD.CheckROKUProductionDate(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.CheckROKUProductionDate(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SXLibrary.Log.WriteInfoLog("Read Roku production date...");
-                            if (SerialCMD.GetROKUProductionDate(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.GetROKUProductionDate(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 // The board returns the date as text, so the expected value is
                                 // built from the bytes. Parts a, b and c become "20a.b.WWc", with
@@ -1624,13 +1624,13 @@ namespace LorviNo
                     }
                     string region = midListNow.rokuCustomer.region;
                     SXLibrary.Log.WriteInfoLog("Write Roku region...");
-                    if (SerialCMD.SetROKURegion(TVPort, Encoding.ASCII.GetBytes(region), out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetROKURegion(TVPort, Encoding.ASCII.GetBytes(region), out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SXLibrary.Log.WriteInfoLog("Check Roku region...");
-                        if (SerialCMD.CheckROKURegion(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.CheckROKURegion(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SXLibrary.Log.WriteInfoLog("Read Roku region...");
-                            if (SerialCMD.GetROKURegion(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.GetROKURegion(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 if (SerialInit.BytesCompare_Base64(recBuffer, Encoding.ASCII.GetBytes(region)))
                                 {
@@ -1661,13 +1661,13 @@ namespace LorviNo
                     }
                     string supportphone = midListNow.rokuCustomer.supportphone;
                     SXLibrary.Log.WriteInfoLog("Write Roku phone...");
-                    if (SerialCMD.SetROKUSupportPhone(TVPort, Encoding.ASCII.GetBytes(supportphone), out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetROKUSupportPhone(TVPort, Encoding.ASCII.GetBytes(supportphone), out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SXLibrary.Log.WriteInfoLog("Check Roku phone...");
-                        if (SerialCMD.CheckROKUSupportPhone(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.CheckROKUSupportPhone(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SXLibrary.Log.WriteInfoLog("Read Roku phone...");
-                            if (SerialCMD.GetROKUSupportPhone(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.GetROKUSupportPhone(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 if (SerialInit.BytesCompare_Base64(recBuffer, Encoding.ASCII.GetBytes(supportphone)))
                                 {
@@ -1698,13 +1698,13 @@ namespace LorviNo
                     }
                     string supporturl = midListNow.rokuCustomer.supporturl;
                     SXLibrary.Log.WriteInfoLog("Write Roku url...");
-                    if (SerialCMD.SetROKUSupportURL(TVPort, Encoding.ASCII.GetBytes(supporturl), out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                    if (SerialCMD.SetROKUSupportURL(TVPort, Encoding.ASCII.GetBytes(supporturl), out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                     {
                         SXLibrary.Log.WriteInfoLog("Check Roku url...");
-                        if (SerialCMD.CheckROKUSupportURL(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.CheckROKUSupportURL(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SXLibrary.Log.WriteInfoLog("Read Roku url...");
-                            if (SerialCMD.GetROKUSupportURL(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.GetROKUSupportURL(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 if (SerialInit.BytesCompare_Base64(recBuffer, Encoding.ASCII.GetBytes(supporturl)))
                                 {
@@ -1739,13 +1739,13 @@ namespace LorviNo
                     {
                         byte[] getvalue = new byte[1] { Convert.ToByte(midListNow.rokuCustomer.remotetype) };
                         SXLibrary.Log.WriteInfoLog("Write Roku remotetype...");
-                        if (SerialCMD.SetROKURemoteType(TVPort, getvalue, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                        if (SerialCMD.SetROKURemoteType(TVPort, getvalue, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                         {
                             SXLibrary.Log.WriteInfoLog("Check Roku remotetype...");
-                            if (SerialCMD.CheckROKURemoteType(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                            if (SerialCMD.CheckROKURemoteType(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                             {
                                 SXLibrary.Log.WriteInfoLog("Read Roku remotetype...");
-                                if (SerialCMD.GetROKURemoteType(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, Number))
+                                if (SerialCMD.GetROKURemoteType(TVPort, out askReturnBuffer, out recBuffer, out InfoPortRead, serialDelay))
                                 {
                                     if (SerialInit.BytesCompare_Base64(recBuffer, getvalue))
                                     {
@@ -1805,7 +1805,7 @@ namespace LorviNo
                     // Until then they stay reserved, and Done unlocks them on failure. If the
                     // delete fails, the board still carries the keys but the run is treated as
                     // failed.
-                    if (GetLocalKeyCount.DeleteLocalKeys(hexName, hexReader, dbstring) == true)
+                    if (GetLocalKeyCount.DeleteLocalKeys(keyFileNames, keyStreams, keyReaders) == true)
                     {
                         bResult = true;
                         #region reportstring
@@ -1981,7 +1981,7 @@ namespace LorviNo
                 // deleted or unlocked, never both.
                 if(midListNow.host == "LocalPC" && preloadNow == false)
                 {
-                    GetLocalKeyCount.UnlockLocalKeys(hexName, hexReader, dbstring);
+                    GetLocalKeyCount.UnlockLocalKeys(keyFileNames, keyStreams, keyReaders);
                 }
             }
             // Refreshes the remaining local key counts after keys were deleted or unlocked.

@@ -205,7 +205,7 @@ namespace LorviNo
         private void SetFocus(ArrayList formlocationmsg, IntPtr intPtr)
         {
             bool markfocus = false;
-            bool temp_firstchick = false;
+            bool thisIsFirst = false;
             foreach (Dictionary<IntPtr, Point> tempDic in formlocationmsg)
             {
                 if (!this.IsDisposed)
@@ -214,7 +214,7 @@ namespace LorviNo
                     // last entry is checked for wrap-around.
                     if ((tempDic.ContainsKey(this.Handle))&&(formlocationmsg.IndexOf(tempDic) == 0))//第一位
                     {
-                        temp_firstchick = true;
+                        thisIsFirst = true;
                     }
                     // This runs before the intPtr test within the same pass, so the entry holding
                     // intPtr never marks itself; only a later entry can.
@@ -236,7 +236,7 @@ namespace LorviNo
                         // The panel at the last position passes focus to the panel at position 0.
                         if (formlocationmsg.IndexOf(tempDic) == formlocationmsg.Count-1)//最后一位
                         {
-                            if (temp_firstchick)
+                            if (thisIsFirst)
                             {
                                 FocusMark = true;
                             }
